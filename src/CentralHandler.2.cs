@@ -16,7 +16,7 @@ public enum CursorOption { Normal = 0, Clickable, Info }
 /// Exploration = on the map itself, free movement.
 /// TourCreation = deprecated.
 /// </summary>
-public enum GameMode { Tour, Exhibition, Exploration, TourCreation }
+public enum GameMode { Tour, Exhibition, Exploration, TourCreation, TimelineOverlay, Standard }
 /// <summary>
 /// Any means a tour is shown on both desktop and VR.
 /// </summary>

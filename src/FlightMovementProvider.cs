@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.InputSystem;
 
-public delegate void MoveChange(bool flightState);
-
 /// <summary>
 /// Moves the VR rig's CharacterController along the head's facing direction, including pitch, so
 /// looking up flies upward.

@@ -2,11 +2,6 @@ using UnityEngine;
 using UnityEngine.XR.Interaction.Toolkit;
 using static UnityEngine.InputSystem.InputActionRebindingExtensions;
 
-/// <summary>
-/// Declared for subscribers to teleport; this class never raises it.
-/// </summary>
-public delegate void TeleportActions(Transform t);
-
 public class Teleporter : MonoBehaviour
 {
     public static event TeleportActions teleportActions;

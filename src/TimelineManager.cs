@@ -103,14 +103,13 @@ public class TimelineManager : MonoBehaviour
 
         CurrentEra = eraIndex;
 
-        // The background flag changes only for CE1823 and Anachronism; other eras keep its last
-        // value.
+        // The background flag changes only for CE1823 and CE404; other eras keep its last value.
         if (eraIndex == (int)Era.CE1823)
         {
             show1823Background = true;
         }
 
-        if (eraIndex == (int)Era.Anachronism)
+        if (eraIndex == (int)Era.CE404)
         {
             show1823Background = false;
         }

@@ -275,7 +275,7 @@ public class TourCreationMenu : MonoBehaviour
                 VRToggler.Instance.currentRig.transform.rotation,
                 null,
                 null,
-                TimelineManager.CurrentEra,
+                (Era)TimelineManager.CurrentEra,
                 UncertaintyViewManager.current,
                 null);
             // adds the tour stop to the created tour.

@@ -1,13 +1,5 @@
 using UnityEngine;
 
-public enum UncertaintyType
-{
-    Material,
-    Position,
-    None,
-    Both
-}
-
 public class UncertaintyViewManager : MonoBehaviour
 {
     /// <summary>
