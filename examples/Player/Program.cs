@@ -391,7 +391,7 @@ public sealed class Host
             output.AppendLine($"cursor: {(Cursor.texture != null ? Cursor.texture.name : "default")}, visible={Cursor.visible}, lock={Cursor.lockState}");
             foreach (GameObject go in Roots())
             {
-                ShowTree(go, go.name, output);
+                ShowTree(go, PathName(go.transform), output);
             }
         }
         else
@@ -400,7 +400,7 @@ public sealed class Host
         }
     }
 
-    static string PathOf(GameObject go) => go.transform.parent == null ? go.name : PathOf(go.transform.parent.gameObject) + "/" + go.name;
+    static string PathOf(GameObject go) => go.transform.parent == null ? PathName(go.transform) : PathOf(go.transform.parent.gameObject) + "/" + PathName(go.transform);
 
     static void ShowTree(GameObject go, string path, StringBuilder output)
     {
@@ -412,7 +412,7 @@ public sealed class Host
         output.AppendLine(details.Length > 0 ? path + ": " + details : path);
         foreach (Transform child in go.transform)
         {
-            ShowTree(child.gameObject, path + "/" + child.name, output);
+            ShowTree(child.gameObject, path + "/" + PathName(child), output);
         }
     }
 
@@ -532,22 +532,38 @@ public sealed class Host
         return roots;
     }
 
+    /// <summary>
+    /// Names from a root down, as Transform.Find reads them; "Name#2" is the second of siblings
+    /// that share a name.
+    /// </summary>
     static GameObject Find(string path)
     {
-        string[] parts = path.Trim('/').Split(new[] { '/' }, 2);
-        foreach (GameObject root in Roots())
+        IEnumerable<Transform> level = Roots().Select(r => r.transform);
+        Transform found = null;
+        foreach (string part in path.Trim('/').Split('/'))
         {
-            if (root.name != parts[0])
+            int hash = part.LastIndexOf('#');
+            bool numbered = hash > 0 && int.TryParse(part.Substring(hash + 1), out _);
+            string name = numbered ? part.Substring(0, hash) : part;
+            int nth = numbered ? int.Parse(part.Substring(hash + 1)) : 1;
+            found = level.Where(t => t.name == name).Skip(nth - 1).FirstOrDefault();
+            if (found == null)
             {
-                continue;
+                return null;
             }
-            Transform t = parts.Length > 1 ? root.transform.Find(parts[1]) : root.transform;
-            if (t != null)
-            {
-                return t.gameObject;
-            }
+            level = found.Cast<Transform>();
         }
-        return null;
+        return found?.gameObject;
+    }
+
+    /// <summary>
+    /// The name as a path gives it: "#N" added for the N-th of siblings that share a name.
+    /// </summary>
+    static string PathName(Transform t)
+    {
+        IEnumerable<Transform> siblings = t.parent != null ? t.parent.Cast<Transform>() : Roots().Select(r => r.transform);
+        int nth = siblings.TakeWhile(s => s != t).Count(s => s.name == t.name) + 1;
+        return nth > 1 ? t.name + "#" + nth : t.name;
     }
 
     /// <summary>
