@@ -51,11 +51,13 @@ class TourData
     /// Stop order lives only here; stop files are written one per id.
     /// </summary>
     public string[] tourStopIds;
+    public int presentationTarget;
 
     public TourData(Tour t)
     {
         id = t.id;
         title = t.title;
+        presentationTarget = (int)t.presentationTarget;
         tourStopIds = new string[t.tourStops.Count];
         for (int i = 0; i < t.tourStops.Count; i++)
         {
@@ -167,6 +169,7 @@ public class TourDataManager : MonoBehaviour
         Tour t = new GameObject().AddComponent<Tour>();
         t.id = td.id;
         t.title = td.title;
+        t.presentationTarget = (TourPresentationTarget)td.presentationTarget;
         // Stops are added in file enumeration order, not tourStopIds order, so saved ordering is
         // not restored.
         t.tourStops = new System.Collections.Generic.List<TourStop>();
@@ -246,9 +249,18 @@ public class TourDataManager : MonoBehaviour
     }
 
 
+    /// <summary>
+    /// Make a tour built-in: it is taken off disk and no longer saved, deleted, shared or renamed.
+    /// </summary>
+    /// <param name="t"></param> Tour to hardcode
     public void HardcodeTour(Tour t)
     {
-
+        string tourFolder = Path.Combine(path, t.id);
+        if (Directory.Exists(tourFolder))
+        {
+            Directory.Delete(tourFolder, true);
+        }
+        t.hardcoded = true;
     }
 
     /// <summary>

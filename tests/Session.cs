@@ -62,7 +62,7 @@ public sealed class Session : IDisposable
     sealed class Remote : MarshalByRefObject
     {
         readonly System.Text.StringBuilder errors = new System.Text.StringBuilder();
-        readonly Host host;
+        Host host;
 
         public Remote()
         {
@@ -73,8 +73,12 @@ public sealed class Session : IDisposable
                     errors.AppendLine(condition);
                 }
             };
-            host = new Host();
         }
+
+        /// <summary>
+        /// The program starts at the first command, so a test can first put files in place.
+        /// </summary>
+        Host Host => host ?? (host = new Host());
 
         public string Errors => errors.ToString();
 
@@ -83,11 +87,15 @@ public sealed class Session : IDisposable
             var output = new System.Text.StringBuilder();
             foreach (string line in commands)
             {
-                output.Append(host.Execute(line));
+                output.Append(Host.Execute(line));
             }
             return output.ToString();
         }
 
-        public object Invoke(Delegate read, object[] args) => read.DynamicInvoke(args);
+        public object Invoke(Delegate read, object[] args)
+        {
+            _ = Host;
+            return read.DynamicInvoke(args);
+        }
     }
 }
