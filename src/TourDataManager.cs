@@ -170,8 +170,7 @@ public class TourDataManager : MonoBehaviour
         t.id = td.id;
         t.title = td.title;
         t.presentationTarget = (TourPresentationTarget)td.presentationTarget;
-        // Stops are added in file enumeration order, not tourStopIds order, so saved ordering is
-        // not restored.
+        // Stops are added in the order saved in tourStopIds, once all stop files are read.
         t.tourStops = new System.Collections.Generic.List<TourStop>();
         t.transform.parent = CentralHandler.Instance.transform;
         t.name = t.title;
@@ -190,10 +189,15 @@ public class TourDataManager : MonoBehaviour
             Vector3 pos = new Vector3(tsd.xPosition, tsd.yPosition, tsd.zPosition);
             Quaternion rot = new Quaternion(tsd.xRotation, tsd.yRotation, tsd.zRotation, tsd.wRotation);
             ts.Setup(t, tsd.title, pos, rot, tsd.id, tsd.active, (Era)tsd.era, (UncertaintyType)tsd.uncertaintyType);
-            // An id appearing in two files keeps the later stop in the lookup, though both are
-            // added to the tour.
+            // An id appearing in two files keeps the later stop.
             tsDict[ts.id] = ts;
-            t.AddTourStop(ts);
+        }
+        foreach (string id in td.tourStopIds)
+        {
+            if (tsDict.ContainsKey(id))
+            {
+                t.AddTourStop(tsDict[id]);
+            }
         }
 
         int clipsImporting = 0;

@@ -122,33 +122,21 @@ public class TourManager : MonoBehaviour, IVRSwitchable
         if (currentTour == null)
             return;
 
-        if (forward)
+        // Skips inactive stops in the same direction. When no active stop is left that way, the tour
+        // stays where it is.
+        int next = index;
+        do
         {
-            // Forward on the last stop does nothing; backward on the first stop stays at index 0
-            // and replays that stop.
-            if (index < currentTour.tourStops.Count - 1)
-                index++;
-            else
-            {
-                return;
-            }
+            next += forward ? 1 : -1;
         }
-        else
-        {
-            if (index > 0)
-                index--;
-        }
+        while (next >= 0 && next < currentTour.tourStops.Count && !currentTour.tourStops[next].active);
 
-        currentTourStop = currentTour.tourStops[index];
-
-        // Recurses in the same direction to skip inactive stops. If every stop past the index is
-        // inactive, going forward ends on the last one and returns; going backward keeps recursing
-        // at index 0 while that stop is inactive.
-        if (!currentTourStop.active)
+        if (next < 0 || next >= currentTour.tourStops.Count)
         {
-            ChangeTourStop(forward);
             return;
         }
+        index = next;
+        currentTourStop = currentTour.tourStops[index];
         GoToTourStop(currentTourStop);
     }
 
@@ -186,8 +174,8 @@ public class TourManager : MonoBehaviour, IVRSwitchable
     private void CheckFinishedAudio(AudioClip clip)
     {
         // Fires only when the clip that ended is the last stop's own narration, so other clips
-        // finishing on that stop are ignored. Assumes a tour is set.
-        if (index == currentTour.tourStops.Count - 1 && clip == currentTourStop.narration)
+        // finishing on that stop are ignored. With no tour (Exhibition mode) there is no last stop.
+        if (currentTour != null && index == currentTour.tourStops.Count - 1 && clip == currentTourStop.narration)
         {
             onLastTourStopFinished?.Invoke();
         }

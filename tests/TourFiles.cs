@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using NAudio.Wave;
@@ -14,8 +15,10 @@ public static class TourFiles
         public string Id;
         public string Title;
         public int Era = 6;
+        public int Uncertainty;
         public bool Active = true;
         public float X, Y = 1.6f, Z;
+        public float Pitch, Yaw;
         public float NarrationSeconds;
     }
 
@@ -28,9 +31,10 @@ public static class TourFiles
         File.WriteAllText(Path.Combine(folder, "tour.json"), $"{{\"id\":\"{id}\",\"title\":\"{title}\",\"tourStopIds\":[{ids}],\"presentationTarget\":{target}}}");
         foreach (Stop s in stops)
         {
-            File.WriteAllText(Path.Combine(folder, "tourStops", s.Id + ".json"),
-                $"{{\"id\":\"{s.Id}\",\"title\":\"{s.Title}\",\"xPosition\":{s.X},\"yPosition\":{s.Y},\"zPosition\":{s.Z}," +
-                $"\"xRotation\":0,\"yRotation\":0,\"zRotation\":0,\"wRotation\":1,\"active\":{(s.Active ? "true" : "false")},\"era\":{s.Era},\"uncertaintyType\":0}}");
+            UnityEngine.Quaternion q = UnityEngine.Quaternion.Euler(s.Pitch, s.Yaw, 0);
+            File.WriteAllText(Path.Combine(folder, "tourStops", s.Id + ".json"), string.Format(CultureInfo.InvariantCulture,
+                "{{\"id\":\"{0}\",\"title\":\"{1}\",\"xPosition\":{2},\"yPosition\":{3},\"zPosition\":{4},\"xRotation\":{5},\"yRotation\":{6},\"zRotation\":{7},\"wRotation\":{8},\"active\":{9},\"era\":{10},\"uncertaintyType\":{11}}}",
+                s.Id, s.Title, s.X, s.Y, s.Z, q.x, q.y, q.z, q.w, s.Active ? "true" : "false", s.Era, s.Uncertainty));
             if (s.NarrationSeconds > 0)
             {
                 WriteWav(Path.Combine(folder, "narrations", s.Id + ".wav"), s.NarrationSeconds);
@@ -57,6 +61,23 @@ public static class TourFiles
             new Stop { Id = "w2", Title = "Apse", Era = 2, Z = 5 });
         Write(dataPath, "vr-only", "Headset Walk", 2, new Stop { Id = "v1", Title = "Crossing" });
     }
+
+    /// <summary>
+    /// Three stops, the middle one inactive, the others with narration.
+    /// </summary>
+    public static void WriteThree(string dataPath)
+    {
+        Write(dataPath, "walk3", "Walk Three", 0,
+            new Stop { Id = "d1", Title = "Door", X = 3, Z = -9, Pitch = 20, Yaw = 30, Uncertainty = 1, NarrationSeconds = 1.5f },
+            new Stop { Id = "d2", Title = "Gate", Active = false, Era = 3, X = 4 },
+            new Stop { Id = "d3", Title = "Apse", Era = 2, Z = 5, Yaw = 180, NarrationSeconds = 1f });
+    }
+
+    /// <summary>
+    /// The path of the entry in a shown tour list whose title is given.
+    /// </summary>
+    public static string Entry(string shown, string title) =>
+        shown.Split('\n').First(l => l.Contains("/Title: field=\"" + title + "\"")).Split(new[] { "/Title" }, System.StringSplitOptions.None)[0];
 
     public static List<string> Entries(string shown) =>
         shown.Split('\n').Where(l => l.Contains("/Entries/") && l.Contains("/Title: field=")).Select(l => l.Substring(l.IndexOf("field=") + 7).Split('"')[0]).ToList();

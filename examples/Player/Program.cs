@@ -536,24 +536,28 @@ public sealed class Host
     /// Names from a root down, as Transform.Find reads them; "Name#2" is the second of siblings
     /// that share a name.
     /// </summary>
-    static GameObject Find(string path)
+    static GameObject Find(string path) => Find(Roots().Select(r => r.transform), path.Trim('/').Split('/'), 0);
+
+    static GameObject Find(IEnumerable<Transform> level, string[] parts, int at)
     {
-        IEnumerable<Transform> level = Roots().Select(r => r.transform);
-        Transform found = null;
-        foreach (string part in path.Trim('/').Split('/'))
+        string part = parts[at];
+        int hash = part.LastIndexOf('#');
+        bool numbered = hash > 0 && int.TryParse(part.Substring(hash + 1), out _);
+        string name = numbered ? part.Substring(0, hash) : part;
+        IEnumerable<Transform> named = level.Where(t => t.name == name);
+        if (numbered)
         {
-            int hash = part.LastIndexOf('#');
-            bool numbered = hash > 0 && int.TryParse(part.Substring(hash + 1), out _);
-            string name = numbered ? part.Substring(0, hash) : part;
-            int nth = numbered ? int.Parse(part.Substring(hash + 1)) : 1;
-            found = level.Where(t => t.name == name).Skip(nth - 1).FirstOrDefault();
-            if (found == null)
-            {
-                return null;
-            }
-            level = found.Cast<Transform>();
+            named = named.Skip(int.Parse(part.Substring(hash + 1)) - 1).Take(1);
         }
-        return found?.gameObject;
+        foreach (Transform t in named)
+        {
+            GameObject found = at == parts.Length - 1 ? t.gameObject : Find(t.Cast<Transform>(), parts, at + 1);
+            if (found != null)
+            {
+                return found;
+            }
+        }
+        return null;
     }
 
     /// <summary>
