@@ -25,6 +25,9 @@ public class UncertaintyObject : MonoBehaviour
                     childUO.materialGroup = materialGroup;
                     childUO.positionGroup = positionGroup;
                     childUO.ObjectUncertaintyType = ObjectUncertaintyType;
+                    // The child woke before it had the groups, so its values are drawn again.
+                    if (childUO.uncMat != null)
+                        childUO.SetRandomValues();
                     childUO.enabled = true;
                 }
 			}
@@ -52,6 +55,14 @@ public class UncertaintyObject : MonoBehaviour
 			Debug.LogWarning($"Object {gameObject} contains un UncertaintyObject script but does not have a material using the uncertainty shader and will not display uncertainty.");
 		}
 
+		SetRandomValues();
+	}
+
+	/// <summary>
+	/// Seeds the material from the groups: objects of one group get the same values.
+	/// </summary>
+	void SetRandomValues()
+	{
 		// Store unity's random state and later reset it so that our random choices here don't affect anything else in the app
         var unityRandomState = Random.state;
 
