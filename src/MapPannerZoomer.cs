@@ -119,6 +119,7 @@ public class MapPannerZoomer : MonoBehaviour, IBeginDragHandler, IDragHandler, I
 
     public void OnScroll(PointerEventData eventData)
     {
+        MapManager.SetManualOverride(true);
         // Scroll of one notch times 0.05 is passed on as the fractional zoom step.
         MapManager.Zoom(eventData.scrollDelta.y * zoomScaleFactor);
     }
