@@ -27,8 +27,6 @@ public class Highlighter : MonoBehaviour
 		DesktopSelectionManager.OnHoverExit += OnHoverExit;
 		DesktopSelectionManager.OnSelectEnter += OnSelectEnter;
 		DesktopSelectionManager.OnSelectExit += OnSelectExit;
-		// The event is a static field that may be null at this point; if so, this object never
-		// gets XR select callbacks.
 		XRSelectionManager.onXRSelectEntered?.AddListener(OnXRSelectEntered);
 		Actions.onAnnotationChanged += TurnOffHighlightOnAnnotationClosed;
 	}
@@ -113,6 +111,7 @@ public class Highlighter : MonoBehaviour
 	// Called when a XRBaseInteractable has attached XRBaseInteractor's starts its hover with this object.
 	void OnHoverEntered(HoverEnterEventArgs args)
 	{
+		Highlight(true);
 	}
 
 	// Called when the last XRBaseInteractor finishes hovering over this object.

@@ -10,10 +10,7 @@ public class XRSelectionManager : MonoBehaviour
 {
 	XRRayInteractor rightHandRayInteractor;
 
-	/// <summary>
-	/// Never assigned in this class, so it stays null unless set elsewhere.
-	/// </summary>
-	public static UnityEvent<SelectEnterEventArgs> onXRSelectEntered;
+	public static UnityEvent<SelectEnterEventArgs> onXRSelectEntered = new UnityEvent<SelectEnterEventArgs>();
 
 	// Start is called before the first frame update
 	void Awake()

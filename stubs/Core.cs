@@ -449,27 +449,25 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// An active object by name, or by path from a root when the name holds a slash.
+        /// An active object by name, or by a path of names; a path that starts with a slash starts
+        /// at a root.
         /// </summary>
         public static GameObject Find(string name)
         {
-            if (name.Contains("/"))
+            string[] parts = name.TrimStart('/').Split(new[] { '/' }, 2);
+            IEnumerable<GameObject> first = name.StartsWith("/") ? SceneManagement.SceneManager.Roots() : SceneManagement.SceneManager.AllGameObjects();
+            foreach (GameObject go in first)
             {
-                string[] parts = name.TrimStart('/').Split(new[] { '/' }, 2);
-                foreach (GameObject root in SceneManagement.SceneManager.Roots())
+                if (go.name == parts[0])
                 {
-                    if (root.name == parts[0])
+                    Transform t = parts.Length > 1 ? go.transform.Find(parts[1]) : go.transform;
+                    if (t != null && t.gameObject.activeInHierarchy)
                     {
-                        Transform t = parts.Length > 1 ? root.transform.Find(parts[1]) : root.transform;
-                        if (t != null && t.gameObject.activeInHierarchy)
-                        {
-                            return t.gameObject;
-                        }
+                        return t.gameObject;
                     }
                 }
-                return null;
             }
-            return SceneManagement.SceneManager.AllGameObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
+            return null;
         }
 
         /// <summary>

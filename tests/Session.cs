@@ -51,7 +51,7 @@ public sealed class Session : IDisposable
         {
             output += Run("click Canvas/StartTheExperience/SelectATourMenu/Entries/" + tourEntry + "/Start");
         }
-        return output + Run("wait 3");
+        return output + Run("wait 4");
     }
 
     public void Dispose()
