@@ -33,13 +33,14 @@ namespace UnityEngine
         public static bool QuitRequested { get; internal set; }
 
         /// <summary>
-        /// One frame: time advances by deltaTime, then Start, Update, coroutines, LateUpdate,
-        /// destruction and any scene load that is due.
+        /// One frame: time advances by deltaTime, a scene load that is due happens, then Start,
+        /// Update, coroutines, LateUpdate and destruction.
         /// </summary>
         public static void RunFrame(float deltaTime)
         {
             Time.Advance(deltaTime);
             SceneManagement.SceneManager.AdvanceLoading();
+            SceneManagement.SceneManager.ActivateDueScene();
             RunStarts();
             EarlyUpdate?.Invoke();
             foreach (MonoBehaviour mb in behaviours.ToArray())
@@ -57,8 +58,6 @@ namespace UnityEngine
                     Send(mb, "LateUpdate", out _);
                 }
             }
-            ProcessDestroyQueue();
-            SceneManagement.SceneManager.ActivateDueScene();
             ProcessDestroyQueue();
         }
 

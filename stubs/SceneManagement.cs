@@ -62,7 +62,7 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() => activeScene;
 
         /// <summary>
-        /// Loads at the end of the frame.
+        /// Loads at the start of the next frame.
         /// </summary>
         public static void LoadScene(int sceneBuildIndex)
         {

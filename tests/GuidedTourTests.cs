@@ -99,6 +99,15 @@ public class GuidedTourTests
         }
     }
 
+    /// <summary>
+    /// Where the desktop rig stands: the stops have their own places.
+    /// </summary>
+    static string StopText(Session s)
+    {
+        string pose = Pose(s, "Desktop Rig");
+        return pose.Contains("(0.00, 1.60, -8.00)") ? "Nave" : pose.Contains("(5.00, -2.00, 5.00)") ? "Crypt" : pose;
+    }
+
     [Fact]
     public void AStopSequenceRunsItsElementsInOrderAndStopsWhenLeft()
     {
@@ -106,13 +115,15 @@ public class GuidedTourTests
         {
             StartTour(s, "Desktop", "Guided Tours", "Highlights Tour");
             Assert.Contains("audio=playing clip=Welcome", s.Run("show Desktop Rig/Desktop Camera/NarrationAudio_Desktop"));
-            Assert.Contains("Nave", s.Run("wait 5.5", "show " + TourMenu + "/Stop"));
+            s.Run("wait 5.5");
+            Assert.Contains("Nave", StopText(s));
             Assert.Contains("renderer=off", s.Run("show World/Scaffolding/Scaffold Poles"));
+            Assert.DoesNotContain("Tour Menu", s.Run("show Desktop Canvas/Menus"));
 
             s.Run("click Managers/Highlights Tour/Nave/Prompt/Continue", "wait 1.5");
-            Assert.Contains("Nave", s.Run("show " + TourMenu + "/Stop"));
+            Assert.Contains("Nave", StopText(s));
             s.Run("click World/Mosaic", "wait 0.1", "click Desktop Canvas/Annotation Panel/Background/Close", "click Managers/Highlights Tour/Nave/Prompt/Continue", "wait 1.5");
-            Assert.Contains("Crypt", s.Run("show " + TourMenu + "/Stop"));
+            Assert.Contains("Crypt", StopText(s));
             Assert.Contains("renderer=on", s.Run("show World/Scaffolding/Scaffold Poles"));
 
             // The crypt waits for the map: in VR the wrist opens it; then the timeline and era 0.
@@ -125,7 +136,7 @@ public class GuidedTourTests
             s.Run("press ToggleVR", "release ToggleVR", "wait 2", "click " + TourMenu + "/Previous", "click " + TourMenu + "/Previous", "wait 1.5");
             Assert.Contains("Entrance", s.Run("show " + TourMenu + "/Stop"));
             s.Run("click " + TourMenu + "/Next", "wait 6");
-            Assert.Contains("Nave", s.Run("show " + TourMenu + "/Stop"));
+            Assert.Contains("Nave", StopText(s));
             Assert.Equal("", s.Errors);
         }
     }
