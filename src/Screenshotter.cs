@@ -110,7 +110,7 @@ public class Screenshotter : MonoBehaviour
         imageTexture.Apply();
 
         // Store image for file writing
-        sD.Add(new ScreenshotData(imageTexture.EncodeToJPG(), savePath + DateTime.Now.ToString("yyyy-MM-dd__HH-mm-ss") + ".jpg"));
+        sD.Add(new ScreenshotData(imageTexture.EncodeToJPG(), savePath + DateTime.Now.ToString("yyyy-MM-dd__HH-mm-ss-fff") + ".jpg"));
 
         // Reset render size for headset and render heaset again
         screenshotCam.targetTexture = oldTexture;
@@ -127,18 +127,22 @@ public class Screenshotter : MonoBehaviour
     IEnumerator _takeScreenshots()
     {
         coroutine_running = true;
-        Thread t = new Thread(new ThreadStart(WriteImages));
-        t.Start();
-
-        yield return null;
-
-        // The thread is polled every 2 s rather than joined, so the main thread never blocks on
-        // disk writes.
-        while(t.ThreadState == ThreadState.Running)
+        // A screenshot taken after the thread emptied the list is written by the next thread.
+        while (sD.Count > 0)
         {
-            yield return new WaitForSeconds(2);
+            Thread t = new Thread(new ThreadStart(WriteImages));
+            t.Start();
+
+            yield return null;
+
+            // The thread is polled every 2 s rather than joined, so the main thread never blocks on
+            // disk writes.
+            while(t.ThreadState == ThreadState.Running)
+            {
+                yield return new WaitForSeconds(2);
+            }
+            t.Abort();
         }
-        t.Abort();
         coroutine_running = false;
 
         yield return true;
