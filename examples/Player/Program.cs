@@ -86,6 +86,11 @@ public sealed class Host
         {
             output.AppendLine(e.Message);
         }
+        catch (Exception e)
+        {
+            // As the engine does with an exception in a script: it is logged and the program goes on.
+            Debug.LogException(e);
+        }
         return output.ToString();
     }
 
