@@ -15,12 +15,10 @@ public class MenuTests
     [Fact]
     public void ScreenshotsAreTakenDuringAPreviewAndAllLand()
     {
-        string pictures = Path.Combine(Path.GetTempPath(), "player-tests", Guid.NewGuid().ToString());
-        Environment.SetEnvironmentVariable("XDG_PICTURES_DIR", pictures);
         using (var s = new Session())
         {
             s.Start("Desktop", "Exploration");
-            string folder = Path.Combine(pictures, "Basilica Screenshots");
+            string folder = Path.Combine(s.DataPath, "Pictures", "Basilica Screenshots");
             s.Run("press TakeScreenshot", "release TakeScreenshot", "wait 0.5");
             Assert.Empty(Directory.GetFiles(folder));
 

@@ -20,6 +20,8 @@ public sealed class Session : IDisposable
         DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "player-tests", Guid.NewGuid().ToString());
         Directory.CreateDirectory(DataPath);
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
+        // Screenshots go to a Pictures folder of the test's own.
+        Environment.SetEnvironmentVariable("XDG_PICTURES_DIR", Path.Combine(DataPath, "Pictures"));
         domain = AppDomain.CreateDomain("Player " + DataPath, null, AppDomain.CurrentDomain.SetupInformation);
         remote = (Remote)domain.CreateInstanceAndUnwrap(typeof(Remote).Assembly.FullName, typeof(Remote).FullName);
     }
