@@ -630,8 +630,6 @@ namespace UnityEngine
         public Vector3 lossyScale => parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale);
 
         public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
 
         public Vector3 TransformPoint(Vector3 point)
         {
@@ -797,12 +795,6 @@ namespace UnityEngine
         {
             Load();
             return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(layerNames, layerName);
-        }
-
-        internal static string LayerToName(int layer)
-        {
-            Load();
-            return layer >= 0 && layer < layerNames.Length ? layerNames[layer] : "";
         }
 
         static void Load()

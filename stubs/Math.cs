@@ -60,9 +60,7 @@ namespace UnityEngine
         public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 one => new Vector3(1, 1, 1);
         public static Vector3 up => new Vector3(0, 1, 0);
-        public static Vector3 down => new Vector3(0, -1, 0);
         public static Vector3 forward => new Vector3(0, 0, 1);
-        public static Vector3 right => new Vector3(1, 0, 0);
 
         public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
 
@@ -525,8 +523,6 @@ namespace UnityEngine
         /// The layer's index from the project's TagManager.asset, or -1 when it is not defined.
         /// </summary>
         public static int NameToLayer(string layerName) => TagManager.NameToLayer(layerName);
-
-        public static string LayerToName(int layer) => TagManager.LayerToName(layer);
 
         public static int GetMask(params string[] layerNames)
         {

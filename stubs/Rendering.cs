@@ -89,7 +89,6 @@ namespace UnityEngine
 
         public void EnableKeyword(string keyword) => keywords.Add(keyword);
         public void DisableKeyword(string keyword) => keywords.Remove(keyword);
-        public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
     }
 
     public sealed class MaterialPropertyBlock
@@ -171,8 +170,6 @@ namespace UnityEngine
                 block.floats[p.Key] = p.Value;
             }
         }
-
-        public bool HasPropertyBlock() => !block.isEmpty;
     }
 
     public class MeshRenderer : Renderer

@@ -154,11 +154,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public void SetIsOnWithoutNotify(bool value)
-        {
-            m_IsOn = value;
-        }
-
         public void OnPointerClick(PointerEventData eventData)
         {
             if (IsInteractable())
