@@ -259,7 +259,7 @@ namespace UnityEngine
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
-            ownScene = SceneManagement.SceneManager.sceneBeingCreated;
+            ownScene = SceneManagement.SceneManager.GetActiveScene();
             bool rect = components.Any(t => typeof(RectTransform).IsAssignableFrom(t));
             objectTransform = rect ? new RectTransform() : new Transform();
             objectTransform.Attach(this);

@@ -44,7 +44,6 @@ namespace UnityEngine.SceneManagement
 
         internal static readonly Scene dontDestroyOnLoadScene = new Scene { handle = 0, buildIndex = -1, name = "DontDestroyOnLoad" };
         internal static bool building;
-        internal static Scene sceneBeingCreated => activeScene;
 
         /// <summary>
         /// Raised after a loaded scene's objects have woken, before their Start.

@@ -134,7 +134,8 @@ public class MenuTests
             }
             Assert.Contains("LoadingText: text=\"Progress: 94%\"", s.Run("show Canvas"));
             Assert.Equal(0f, s.Get(() => GameObject.Find("Intro").GetComponent<AudioSource>().volume), 3);
-            Assert.Equal(1, s.Run("wait 0.1") == "" ? s.Get(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex) : -1);
+            s.Run("wait 0.1");
+            Assert.Equal(1, s.Get(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex));
         }
     }
 

@@ -32,7 +32,8 @@ public class TimeTravelTests
             Assert.Contains("Tomb Area:\\n<size=150%>604\"", shown);
             Assert.Contains("Map Background: pos=(0.00, -10.00, 0.00) rot=(0.00, 0.00, 0.00) renderer=on texture=1823 Background", shown);
             Assert.Contains("Map Overlay: pos=(0.00, -9.90, 0.00) rot=(0.00, 0.00, 0.00) renderer=on texture=Overlay 604CE", shown);
-            Assert.Equal(1f, s.Run("wait 1") == "" ? Brightness(s) : 0f, 2);
+            s.Run("wait 1");
+            Assert.Equal(1f, Brightness(s), 2);
 
             s.Run("set " + Timeline + " 0", "wait 1.1");
             shown = s.Run("show World", "show Desktop Canvas/Menus/Time Travel Menu", "show Map Blueprint");
