@@ -294,8 +294,13 @@ public class AudioCreationMenu : MonoBehaviour
             // resume from previous time
             else
             {
-                // Any other position resumes where Pause left off or where the slider was dragged.
+                // Any other position resumes where Pause left off or where the slider was dragged;
+                // UnPause does nothing on a stopped source, which is played from its time instead.
                 audioSource.UnPause();
+                if (!audioSource.isPlaying)
+                {
+                    audioSource.Play();
+                }
             }
         }
     }
@@ -307,6 +312,11 @@ public class AudioCreationMenu : MonoBehaviour
     /// <param name="time">The time to playback at</param>
     private void SetPlaybackTime(float time)
     {
+        // A new take is on the source only once it is first played.
+        if (audioSource.clip != currentTake)
+        {
+            audioSource.clip = currentTake;
+        }
         // bug fix: if this is set equal to the clip length, then only the background music plays
         if (time >= audioSource.clip.length)
         {
@@ -331,8 +341,10 @@ public class AudioCreationMenu : MonoBehaviour
         saveAndQuitButton.onClick.RemoveAllListeners();
         quitWithoutSavingButton.onClick.RemoveAllListeners();
         deleteAndQuitButton.onClick.RemoveAllListeners();
-        // The slider listener is removed here as well as by ResetUI while playing.
+        // The slider listener is removed here as well as by ResetUI while playing; the seek-mode
+        // flag goes with it, so ResetUI attaches the listener again on the next activation.
         playbackSlider.onValueChanged.RemoveAllListeners();
+        playbackSlider.interactable = false;
     }
 
     /// <summary>

@@ -84,6 +84,12 @@ public class DesktopMapInteractor : DesktopBaseInteractor, IPointerEnterHandler,
 
 	public void OnPointerExit(PointerEventData data)
 	{
+		// Leaving the map ends the hover of the marker under the pointer.
+		if (previouslyHoveredObject != null)
+		{
+			DesktopSelectionManager.HoverExit(previouslyHoveredObject, this.gameObject);
+			previouslyHoveredObject = null;
+		}
 		// Clears even if interaction is not allowed, so leaving the map always stops raycasts.
 		active = false;
 	}

@@ -27,6 +27,7 @@ public class LayerMaskSwitcher : MonoBehaviour
 	{
 		CentralHandler.onChangeMode += SetLayerMaskBasedOnMode;
 		Actions.onToggleAnnotationInteraction += ToggleAllowAnnotationInteraction;
+		VRToggler.onVRToggled += RebroadcastForRig;
 
 		// Rebroadcasts on enable so listeners get the mask for the current mode.
 		SetLayerMaskBasedOnMode(CentralHandler.Mode);
@@ -36,6 +37,7 @@ public class LayerMaskSwitcher : MonoBehaviour
 	{
 		CentralHandler.onChangeMode -= SetLayerMaskBasedOnMode;
 		Actions.onToggleAnnotationInteraction -= ToggleAllowAnnotationInteraction;
+		VRToggler.onVRToggled -= RebroadcastForRig;
 	}
 
 	/// <summary>
@@ -77,6 +79,14 @@ public class LayerMaskSwitcher : MonoBehaviour
 		}
 
 		// Broadcast that the mask has been changed
+		onLayerMaskChanged?.Invoke(currentMask);
+	}
+
+	/// <summary>
+	/// The interactors of the rig that comes on were not listening when the mask last changed.
+	/// </summary>
+	private void RebroadcastForRig(bool on)
+	{
 		onLayerMaskChanged?.Invoke(currentMask);
 	}
 

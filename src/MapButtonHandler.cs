@@ -18,6 +18,8 @@ public class MapButtonHandler : MonoBehaviour
 
     void Recenter()
     {
+        // Recentring hands the map back to following the player.
+        MapManager.SetManualOverride(false);
         MapManager.Recenter();
     }
 }

@@ -40,6 +40,10 @@ public class MapManager : MonoBehaviour, IVRSwitchable
     private static TMP_Dropdown dropdown;
     private static bool followPlayer = false;
     private static bool inExhibitionMode;
+    /// <summary>
+    /// The mode the markers were last set up for; null until the first SetGameMode.
+    /// </summary>
+    private static GameMode? shownMode;
     public static bool ManualOverrideActive { get; private set; } = false;
 
     private static TextMeshProUGUI mapStatusText;
@@ -328,6 +332,8 @@ public class MapManager : MonoBehaviour, IVRSwitchable
 
     public static void Pan(Vector2 direction) // Called by MapPanButtons
     {
+        // Panning stops following the player, as dragging and scrolling do.
+        ManualOverrideActive = true;
         // The y component is cameraHeight, but MoveTo discards y, so only x and z move, each by
         // half the orthographic size per unit of direction.
         Vector3 dir = new Vector3(direction.x, cameraHeight, direction.y);
@@ -340,9 +346,11 @@ public class MapManager : MonoBehaviour, IVRSwitchable
     // Shows map markers for all tours that are included in exhibition mode
     static void SetGameMode(GameMode mode)
     {
-        // Clear runs again below, after ResetMaterials; the second call finds nothing left to
-        // remove.
-        Clear();
+        // Only a change of mode clears here: a VR toggle passes the same mode, and the markers of
+        // the tour being played or edited, which TourManager and TourCreationModeManager add,
+        // stay. Exhibition mode clears again below, after ResetMaterials, and rebuilds its own.
+        if (mode != shownMode) Clear();
+        shownMode = mode;
 
         inExhibitionMode = mode == GameMode.Exhibition;
         followPlayer = mode == GameMode.Exploration;
@@ -432,6 +440,7 @@ public class MapManager : MonoBehaviour, IVRSwitchable
 
     void OnTourStopChanged(TourStop tourStop)
     {
-        Recenter();
+        // The stop itself: in VR the rig's teleport is still queued here.
+        MoveTo(tourStop.transform.position);
     }
 }

@@ -51,7 +51,9 @@ public class NotificationManager : MonoBehaviour
 
             if (routine != null)
             {
-                StopCoroutine(routine);
+                // All of them: the Display the routine waits in runs on its own, and its timer
+                // would hide the replacement early.
+                StopAllCoroutines();
                 routine = null;
             }
 

@@ -33,6 +33,8 @@ public class ToolbarHandler : MonoBehaviour
         exitButton.onClick.AddListener(Exit);
 
         Actions.onSetUncertainty += SetUncertaintyButton;
+        // Changes made while this menu was off were not heard, so it takes the current view.
+        SetUncertaintyButton(UncertaintyViewManager.current);
     }
 
     private void OnDisable()

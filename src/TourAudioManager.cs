@@ -70,6 +70,12 @@ public class TourAudioManager : MonoBehaviour
 
     void ResyncNarrationTimerAfterRoutingChange()
     {
+        // The old rig is turned off before the routing changes, which stops its source, so a
+        // narration whose timer still runs unpaused is played on from the new source.
+        if (audioSource != null && audioSource.clip != null && !audioSource.isPlaying && narrationTimerCoroutine != null && runAudioTimer)
+        {
+            audioSource.Play();
+        }
         if (audioSource == null || !audioSource.isPlaying || audioSource.clip == null)
         {
             return;
@@ -140,6 +146,12 @@ public class TourAudioManager : MonoBehaviour
         }
         audioSource.Play();
         PauseAudioTimer(false);
+        if (Instance != null)
+        {
+            // Every play runs one timer from where the clip plays, whichever path started it.
+            Instance.StopNarrationTimerCoroutine();
+            Instance.narrationTimerCoroutine = Instance.StartCoroutine(StartAudioTimer(audioSource.clip.length, audioSource.time));
+        }
         onAudioToggled?.Invoke(true);
         return true;
     }
@@ -212,9 +224,9 @@ public class TourAudioManager : MonoBehaviour
         }
         if (TestAudioAvailability())
         {
-            // The source was just stopped, so ToggleAudio takes the play branch.
+            // The source was just stopped, so ToggleAudio takes the play branch and starts the
+            // timer from zero.
             ToggleAudio();
-            narrationTimerCoroutine = StartCoroutine(StartAudioTimer(audioSource.clip.length, 0f));
         }
     }
 
@@ -237,7 +249,6 @@ public class TourAudioManager : MonoBehaviour
         if (TestAudioAvailability())
         {
             ToggleAudio();
-            Instance.narrationTimerCoroutine = Instance.StartCoroutine(StartAudioTimer(audioSource.clip.length, 0f));
         }
     }
 
@@ -259,7 +270,6 @@ public class TourAudioManager : MonoBehaviour
         // zero.
         audioSource.Stop();
         ToggleAudio();
-        Instance.narrationTimerCoroutine = Instance.StartCoroutine(StartAudioTimer(audioSource.clip.length, 0f));
         return true;
     }
 
@@ -273,6 +283,7 @@ public class TourAudioManager : MonoBehaviour
         if (TestAudioAvailability())
         {
             audioSource.Stop();
+            onAudioToggled?.Invoke(false);
         }
     }
 

@@ -195,6 +195,8 @@ public class TourCreationMenuEntry : MonoBehaviour
         TourCreationMenu.Instance.SetTourStopLocation(tourStop);
         // CurrentEra is cast straight to Era, so its numbering must match the enum.
         tourStop.era = (Era)TimelineManager.CurrentEra;
+        // The row's dropdown shows the era just taken, without raising a change of time.
+        eraDropdown.SetValueWithoutNotify(eraDropdown.options.FindIndex(o => o.text == GetEraDescription(tourStop.era)));
         tourStop.uncertaintyType = UncertaintyViewManager.current;
         buttonMenu.SetActive(true);
         confirmMenu.SetActive(false);

@@ -31,12 +31,15 @@ public class TourCreationModeManager : MonoBehaviour
                 // tour.
                 if (tour.hardcoded)
                 {
-                    tcm.Setup(null, tour.MakeCopy());
+                    tour = tour.MakeCopy();
+                    tcm.Setup(null, tour);
                 } else
                 {
                     // Edits go to a copy with a new id; the original is passed so it can be
                     // replaced on save.
-                    tcm.Setup(tour, tour.MakeCopy());
+                    Tour copy = tour.MakeCopy();
+                    tcm.Setup(tour, copy);
+                    tour = copy;
                 }
                
             }

@@ -36,6 +36,8 @@ public class VROptionsMenuHandler : MonoBehaviour
         introButton.onClick.AddListener(GoToIntroScene);
 
         Actions.onSetUncertainty += SetUncertaintyButton;
+        // Changes made while this menu was off were not heard, so it takes the current view.
+        SetUncertaintyButton(UncertaintyViewManager.current);
     }
 
     private void OnDisable()

@@ -138,6 +138,11 @@ namespace TMPro
             }
         }
 
+        public void SetValueWithoutNotify(int input)
+        {
+            m_Value = Mathf.Clamp(input, 0, Math.Max(0, m_Options.Count - 1));
+        }
+
         public void ClearOptions()
         {
             m_Options.Clear();

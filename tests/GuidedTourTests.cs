@@ -51,11 +51,14 @@ public class GuidedTourTests
         using (var s = new Session())
         {
             TourFiles.Write(s.DataPath, "gated", "Gated", 0,
-                new TourFiles.Stop { Id = "g1", Title = "Gate", Active = false, X = 4 },
+                new TourFiles.Stop { Id = "g1", Title = "Gate", Active = false, X = 4, NarrationSeconds = 3 },
                 new TourFiles.Stop { Id = "g2", Title = "Door", Z = -9 });
             StartTour(s, "Desktop", "Guided Tours", "Gated");
             Assert.Contains("Gate", s.Run("click " + TourMenu + "/Previous", "wait 1.1", "show " + TourMenu + "/Stop"));
-            Assert.Contains("Door", s.Run("click " + TourMenu + "/Next", "wait 1.1", "show " + TourMenu + "/Stop"));
+            // Leaving the narration for a stop without one shows Play.
+            string door = s.Run("click " + TourMenu + "/Next", "wait 1.1", "show " + TourMenu);
+            Assert.Contains("Door", door);
+            Assert.Contains("Play Pause: image=Play", door);
         }
     }
 
@@ -69,6 +72,7 @@ public class GuidedTourTests
             s.Run("wait 3");
             Assert.Contains("XR Rig: pos=(3.00, 0.24, -9.00) rot=(0.00, 30.00, 0.00)", Pose(s, "XR Rig"));
             Assert.Contains("Rotate your left controller", s.Run("click XR Rig/VR Menus/Tour Menu/Next", "wait 4", "show XR Rig/VR Menus/Tour Menu/Stop"));
+            Assert.Contains("pos=(0.00, 100.00, 5.00)", s.Run("show Map Camera"));
         }
     }
 
@@ -115,6 +119,7 @@ public class GuidedTourTests
         {
             StartTour(s, "Desktop", "Guided Tours", "Highlights Tour");
             Assert.Contains("audio=playing clip=Welcome", s.Run("show Desktop Rig/Desktop Camera/NarrationAudio_Desktop"));
+            Assert.Equal(3, s.Get(() => Object.FindObjectsOfType<UnityEngine.XR.Interaction.Toolkit.MapMarkerInteractable>().Length));
             s.Run("wait 5.5");
             Assert.Contains("Nave", StopText(s));
             Assert.Contains("renderer=off", s.Run("show World/Scaffolding/Scaffold Poles"));
@@ -126,14 +131,16 @@ public class GuidedTourTests
             Assert.Contains("Crypt", StopText(s));
             Assert.Contains("renderer=on", s.Run("show World/Scaffolding/Scaffold Poles"));
 
-            // The crypt waits for the map: in VR the wrist opens it; then the timeline and era 0.
-            s.Run("press ToggleVR", "release ToggleVR", "wait 3.5", "pose XR Rig/Camera Offset/LeftHand Controller -0.2 1.2 0.3 0 0 200", "wait 0.5");
-            Assert.Contains("Time Travel Menu/Timeline", s.Run("show XR Rig/VR Menus"));
-            s.Run("set XR Rig/VR Menus/Time Travel Menu/Timeline 0", "wait 1.5", "press Move 0,1", "wait 0.5", "release Move");
-            Assert.True(s.Get(() => GameObject.FindGameObjectWithTag("XRRig").transform.position.z) < 4.5f);
+            // The crypt shows the timeline; era 0 gives free movement back.
+            s.Run("set Desktop Canvas/Menus/Time Travel Menu/Timeline 0", "wait 1.5", "hover", "press RightClick", "release RightClick", "press Move 0,1", "wait 1", "release Move");
+            Assert.True(s.Get(() => GameObject.FindGameObjectWithTag("DesktopRig").transform.position.z) < 4.5f);
 
-            // Leaving the entrance early stops its pause from moving the tour on.
-            s.Run("press ToggleVR", "release ToggleVR", "wait 2", "click " + TourMenu + "/Previous", "click " + TourMenu + "/Previous", "wait 1.5");
+            // The tour's markers stay across VR toggles. Choosing the tour mode again starts the tour
+            // over; leaving the entrance early stops its pause from moving the tour on.
+            s.Run("press RightClick", "release RightClick", "press ToggleVR", "release ToggleVR", "wait 3.5");
+            Assert.Equal(3, s.Get(() => Object.FindObjectsOfType<UnityEngine.XR.Interaction.Toolkit.MapMarkerInteractable>().Length));
+            s.Run("press ToggleVR", "release ToggleVR", "wait 2", "press ToggleDesktopModeSelectionMenu", "release ToggleDesktopModeSelectionMenu",
+                "click Desktop Canvas/Mode Selection Menu/Tour", "wait 1.5");
             Assert.Contains("Entrance", s.Run("show " + TourMenu + "/Stop"));
             s.Run("click " + TourMenu + "/Next", "wait 6");
             Assert.Contains("Nave", StopText(s));
@@ -168,6 +175,10 @@ public class GuidedTourTests
             Assert.Contains("audio=playing clip=d1", s.Run("show Desktop Rig/Desktop Camera/NarrationAudio_Desktop"));
             s.Run("click " + menu + "/Restart", "wait 2.5");
             Assert.Contains("image=Play", s.Run("show " + menu + "/Play Pause"));
+            Assert.Contains("image=Play", s.Run("click " + menu + "/Play Pause", "wait 2.5", "show " + menu + "/Play Pause"));
+            // Narration that plays when VR comes on goes on playing in the headset.
+            Assert.Contains("audio=playing clip=d1", s.Run("click " + menu + "/Play Pause", "press ToggleVR", "release ToggleVR", "wait 1.1",
+                "show XR Rig/Camera Offset/Main Camera/NarrationAudio_VR"));
             Assert.Equal("", s.Errors);
         }
     }

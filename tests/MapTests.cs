@@ -24,6 +24,11 @@ public class MapTests
             s.Run("press RightClick", "release RightClick", "press Move 0,1", "wait 1", "release Move");
             float z = s.Get(() => GameObject.FindGameObjectWithTag("DesktopRig").transform.position.z);
             Assert.Equal(z, s.Get(() => MapManager.mapCamera.transform.position.z), 3);
+            // Panning stops following; recentring gives it back.
+            s.Run("click " + Map + "/Pan Up", "wait 0.1");
+            Assert.Equal(25f, CameraX(s), 2);
+            s.Run("click " + Map + "/Recenter");
+            Assert.False(s.Get(() => MapManager.ManualOverrideActive));
 
             s.Run("scroll " + Map + " 2");
             Assert.Equal(45f, s.Get(() => MapManager.mapCamera.orthographicSize), 2);
@@ -74,6 +79,9 @@ public class MapTests
             Assert.Equal(s.Get(() => UnityEngine.InputSystem.Mouse.current.position.ReadValue().x + 20),
                 s.Get(() => GameObject.Find("Desktop Canvas/Desktop Map/Status Line").transform.position.x), 2);
             shown = s.Run("hover " + Map, "show " + Map, "show Door");
+            Assert.DoesNotContain("Status Line", shown);
+            Assert.DoesNotContain("World Marker", shown);
+            shown = s.Run("hover Door/Marker", "hover Desktop Canvas/Toolbar/Intro", "show " + Map, "show Door");
             Assert.DoesNotContain("Status Line", shown);
             Assert.DoesNotContain("World Marker", shown);
             Assert.Contains("pos=(0.00, 1.60, 5.00)", s.Run("click Apse/Marker", "wait 1.2", "show Desktop Rig"));

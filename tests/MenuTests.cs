@@ -54,6 +54,11 @@ public class MenuTests
             s.Get(() => { NotificationManager.Instance.Notify("a", 2); NotificationManager.Instance.Notify("b", 2); NotificationManager.Instance.NotifyReplace("now", 1); return true; });
             Assert.Contains("now", s.Run("wait 0.1") + Text());
             Assert.Equal("", s.Run("wait 3") + Text());
+            // A replacement stays its own time, though the one it cut short would have ended sooner.
+            s.Get(() => { NotificationManager.Instance.NotifyReplace("one", 2); return true; });
+            s.Run("wait 1");
+            s.Get(() => { NotificationManager.Instance.NotifyReplace("two", 2); return true; });
+            Assert.Contains("two", s.Run("wait 1.5") + Text());
         }
     }
 
@@ -157,8 +162,7 @@ public class MenuTests
 
             // The XR annotation text scrolls with the stick while the ray points at it.
             const string scroll = "XR Annotation Panel/Background/Scroll View";
-            s.Run("xr select World/Mosaic", "press Scroll 0,0.5", "wait 0.5");
-            Assert.Equal(1f, s.Get(() => GameObject.Find("XR Annotation Panel/Background/Scroll View").GetComponent<UnityEngine.UI.ScrollRect>().verticalNormalizedPosition), 3);
+            Assert.Contains("Scroll View: scroll=(0, 1)", s.Run("xr select World/Mosaic", "press Scroll 0,0.5", "wait 0.5", "show " + scroll));
             s.Run("xr hover " + scroll, "wait 0.5");
             Assert.InRange(s.Get(() => GameObject.Find("XR Annotation Panel/Background/Scroll View").GetComponent<UnityEngine.UI.ScrollRect>().verticalNormalizedPosition), 0.4f, 0.6f);
             s.Run("release Scroll");

@@ -116,6 +116,12 @@ public class TimeTravelTests
             Assert.Contains("Uncertainty Text: text=\"Uncertainty Mode:\\nMaterial\"", vr);
             Assert.Contains("Cycle Uncertainty: image=Uncertainty Material", vr);
             Assert.DoesNotContain("Now viewing uncertainty type: Material.", s.Run("wait 5", "xr select " + options + "/Cycle Uncertainty", "show Desktop Canvas/Notification"));
+
+            // A menu that was off shows the view the other one chose.
+            Assert.Contains("image=Uncertainty Position", s.Run("press ToggleVR", "release ToggleVR", "wait 1", "show " + cycle));
+            s.Run("click " + cycle, "press ToggleVR", "release ToggleVR", "wait 3.5", "pose XR Rig/Camera Offset/LeftHand Controller -0.2 1.2 0.3 0 0 0", "wait 0.5",
+                "pose XR Rig/Camera Offset/LeftHand Controller -0.2 1.2 0.3 0 0 60", "wait 0.5");
+            Assert.Contains("Uncertainty Mode:\\nNone", s.Run("show " + options));
             Assert.Equal("", s.Errors);
         }
     }

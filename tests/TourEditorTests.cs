@@ -64,6 +64,7 @@ public class TourEditorTests
             Assert.DoesNotContain("Confirm", s.Run("click " + Row + "/Confirm/No", "show " + Row));
             s.Run("click " + Row + "/Buttons/Set Location", "click " + Row + "/Confirm/Yes");
             Assert.Equal(4, s.Get(() => (int)Object.FindObjectOfType<TourCreationMenuEntry>().tourStop.era));
+            Assert.Contains("option=4 of", s.Run("show " + Row + "/Era"));
             string here = s.Get(() => GameObject.FindGameObjectWithTag("DesktopRig").transform.position.ToString());
             Fly(s, 1);
             Assert.NotEqual(here, s.Get(() => GameObject.FindGameObjectWithTag("DesktopRig").transform.position.ToString()));
@@ -97,12 +98,20 @@ public class TourEditorTests
             s.Run("click " + TourFiles.Entry(list, "Walk Three") + "/Start", "wait 3.5");
             Assert.Equal(new[] { "Door", "Gate", "Apse" }, Titles(s));
             Assert.Contains("on=False", s.Run("show " + Row + "#2/Active"));
+            Assert.Equal(3, s.Get(() => Object.FindObjectsOfType<UnityEngine.XR.Interaction.Toolkit.MapMarkerInteractable>()
+                .Count(m => m.tourStop.tour == Object.FindObjectOfType<TourCreationMenuEntry>().tourStop.tour)));
+            // The saved narration seeks, each time the recording menu opens.
+            s.Run("click " + Row + "/Buttons/Audio", "set " + Audio + "/Playback 0.5");
+            Assert.Equal(0.5f, s.Get(() => Object.FindObjectOfType<AudioCreationMenu>().GetComponent<AudioSource>().time), 2);
+            s.Run("click " + Audio + "/Quit", "click " + Row + "/Buttons/Audio", "set " + Audio + "/Playback 1");
+            Assert.Equal(1f, s.Get(() => Object.FindObjectOfType<AudioCreationMenu>().GetComponent<AudioSource>().time), 2);
+            s.Run("click " + Audio + "/Quit");
             s.Run("type " + Editor + "/Title Walk Four", "click " + Editor + "/Save", "wait 0.1");
             Assert.False(Directory.Exists(Path.Combine(s.DataPath, "tours", "walk3")));
             string folder = Directory.GetDirectories(Path.Combine(s.DataPath, "tours")).Single();
             Assert.Contains("Walk Four", File.ReadAllText(Path.Combine(folder, "tour.json")));
             Assert.Equal(2, Directory.GetFiles(Path.Combine(folder, "narrations")).Length);
-            Assert.Equal(new[] { "built-in-highlights", Path.GetFileName(folder) }, s.Get(() => CentralHandler.tours.Keys.ToArray()));
+            Assert.Equal(new[] { "built-in-highlights", "built-in-wrist-map", Path.GetFileName(folder) }, s.Get(() => CentralHandler.tours.Keys.ToArray()));
         }
     }
 
@@ -122,8 +131,10 @@ public class TourEditorTests
             Assert.Contains("Total Time: text=\"0:02\"", shown);
             Assert.Contains("Playback: value=0", shown);
 
-            s.Run("click " + Audio + "/Play Pause", "wait 1.2");
+            // A new take seeks before its first play, and plays from there.
+            s.Run("set " + Audio + "/Playback 0.5", "click " + Audio + "/Play Pause", "wait 1.2");
             Assert.Contains("Current Time: text=\"0:01\"", s.Run("show " + Audio));
+            Assert.InRange(s.Get(() => Object.FindObjectOfType<AudioCreationMenu>().GetComponent<AudioSource>().time), 1.6f, 1.8f);
             Assert.Contains("interactable=False", s.Run("show " + Audio + "/Playback"));
             s.Run("click " + Audio + "/Play Pause", "set " + Audio + "/Playback 0.5");
             Assert.Equal(0.5f, s.Get(() => Object.FindObjectOfType<AudioCreationMenu>().GetComponent<AudioSource>().time), 2);

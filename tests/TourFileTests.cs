@@ -49,7 +49,7 @@ public class TourFileTests
         {
             TourFiles.WriteTwo(s.DataPath);
             string list = OpenList(s, "VR", "Guided Tours");
-            Assert.Equal(new[] { "Highlights Tour", "Walk", "Headset Walk" }.OrderBy(t => t), TourFiles.Entries(list).OrderBy(t => t));
+            Assert.Equal(new[] { "Highlights Tour", "Walk", "Headset Walk", "Wrist Map Tour" }.OrderBy(t => t), TourFiles.Entries(list).OrderBy(t => t));
             Assert.Equal(1.5f, s.Get(() => CentralHandler.tours["walk"].tourStops.First(t => t.id == "w1").narration.length), 3);
             Assert.Null(s.Get(() => CentralHandler.tours["walk"].tourStops.First(t => t.id == "w2").narration));
             Assert.Equal("", s.Errors);
@@ -67,6 +67,9 @@ public class TourFileTests
             Assert.Contains("Select A Tour", guided);
             Assert.DoesNotContain(Menu + "/Create", guided);
             Assert.Contains("/Start: image=Play", guided);
+            // The open list follows a change of platform.
+            Assert.Contains("Headset Walk", s.Run("click Canvas/StartTheExperience/Platform/VR", "show " + Menu));
+            Assert.DoesNotContain("Headset Walk", s.Run("click Canvas/StartTheExperience/Platform/Desktop", "show " + Menu));
 
             string editing = s.Run("click " + Menu + "/Back", "click " + Modes + "Tour Creation", "show " + Menu);
             Assert.Contains("Edit A Tour", editing);

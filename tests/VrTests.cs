@@ -113,9 +113,11 @@ public class VrTests
     {
         using (var s = new Session())
         {
-            s.Start("VR", "Exploration");
+            // The VR built-in tour waits for the map.
+            s.Start("VR", "Guided Tours", "Tour Entry(Clone)#2");
             string shown = s.Run("pose " + Wrist + " -0.2 1.2 0.3 0 0 257.5", "wait 2", "show " + Wrist);
             Assert.Contains("Map Panel", shown);
+            Assert.Contains("clip=Map Opened", s.Run("show XR Rig/Camera Offset/Main Camera/NarrationAudio_VR"));
             Assert.DoesNotContain("Options Panel", shown);
             Assert.DoesNotContain("Wrist Hint", shown);
             Assert.Equal(0.5f, s.Get(() => GameObject.Find("LeftHand Controller/Map Panel").transform.localScale.x), 2);
@@ -154,6 +156,11 @@ public class VrTests
             }));
             s.Run("press LaserToggle", "release LaserToggle");
             Assert.True(s.Get(() => GameObject.Find("RightHand Controller").GetComponent<LineRenderer>().enabled));
+
+            // A mode chosen on the desktop is taken up by the ray when VR comes on again.
+            s.Run("press ToggleVR", "release ToggleVR", "wait 1", "press ToggleDesktopModeSelectionMenu", "release ToggleDesktopModeSelectionMenu",
+                "click Desktop Canvas/Mode Selection Menu/Tour", "press ToggleVR", "release ToggleVR", "wait 3.5");
+            Assert.Equal((1 << 5) | (1 << 10), s.Get(() => (int)GameObject.Find("RightHand Controller").GetComponent<XRRayInteractor>().interactionLayerMask));
             Assert.Equal("", s.Errors);
         }
     }

@@ -465,6 +465,9 @@ public sealed class Host
                 case AudioSource a:
                     parts.Add($"audio={(a.isPlaying ? "playing" : "stopped")} clip={(a.clip != null ? a.clip.name : "none")} time={a.time:0.00} volume={a.volume:0.00}");
                     break;
+                case ScrollRect sr:
+                    parts.Add($"scroll=({sr.normalizedPosition.x:0.##}, {sr.normalizedPosition.y:0.##})");
+                    break;
                 case Camera cam when cam.orthographic:
                     parts.Add($"size={cam.orthographicSize:0.##}");
                     break;
