@@ -248,6 +248,11 @@ public class AudioCreationMenu : MonoBehaviour
             clipStartTime = Time.time;
             // set the frequency to be the highest possible value
             Microphone.GetDeviceCaps(mic, out _, out int maxFrequency);
+            // A maximum of zero means the device takes any frequency.
+            if (maxFrequency == 0)
+            {
+                maxFrequency = 44100;
+            }
             // An empty device name selects the default microphone. Loop false ends the take at
             // maxClipLength seconds rather than wrapping over earlier audio.
             currentTake = Microphone.Start(mic, false, maxClipLength, maxFrequency);
@@ -361,6 +366,8 @@ public class AudioCreationMenu : MonoBehaviour
             // the playback slider is just a... recording slider, if you will... 
             // when it is just recording, it cannot be interacted with
             float durationSoFar = Time.time - clipStartTime;
+            // The seek listener goes with the seek mode, so moving the slider below does not seek.
+            playbackSlider.onValueChanged.RemoveAllListeners();
             playbackSlider.maxValue = maxClipLength;
             // Elapsed time comes from Time.time, not the microphone position, so it follows scaled
             // game time. Example: 75 s after the start the text reads "1:15".

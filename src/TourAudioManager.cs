@@ -215,6 +215,11 @@ public class TourAudioManager : MonoBehaviour
         // Stop the old clip and timer before swapping clips so a stale timer cannot report the new
         // clip finished.
         StopAudio();
+        // With no router there is no source to take the clip.
+        if (audioSource == null)
+        {
+            return;
+        }
         // The clip is set even without autoplay so a later ToggleAudio plays this stop's
         // narration.
         audioSource.clip = ts.narration;

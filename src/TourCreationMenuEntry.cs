@@ -130,9 +130,9 @@ public class TourCreationMenuEntry : MonoBehaviour
         {
             if (GetEraDescription(ts.era) == eraDropdown.options[i].text)
             {
-                // Setting value fires onValueChanged, which writes the same era back and also
-                // calls TimelineManager.ChangeTime.
-                eraDropdown.value = i;
+                // Shown without raising onValueChanged, so building the menu does not change the
+                // time.
+                eraDropdown.SetValueWithoutNotify(i);
                 break;
             }
         }

@@ -23,9 +23,11 @@ public class TourStop : MonoBehaviour
     // used when reading JSON data files
     public static TourStop CreateFromJSON(string jsonString)
     {
-        // JsonUtility cannot create a MonoBehaviour this way, so this call throws for TourStop;
-        // MakeCopy and Setup build stops in code instead.
-        return JsonUtility.FromJson<TourStop>(jsonString);
+        // JsonUtility cannot create a MonoBehaviour, so the stop is added to a new GameObject and
+        // its fields are read into it.
+        TourStop ts = new GameObject().AddComponent<TourStop>();
+        JsonUtility.FromJsonOverwrite(jsonString, ts);
+        return ts;
     }
 
     // OPERATORS //

@@ -30,6 +30,11 @@ namespace UnityEngine
             return (T)result;
         }
 
+        public static void FromJsonOverwrite(string json, object objectToOverwrite)
+        {
+            JsonConvert.PopulateObject(json, objectToOverwrite, settings);
+        }
+
         sealed class FieldResolver : DefaultContractResolver
         {
             protected override List<MemberInfo> GetSerializableMembers(Type objectType) =>

@@ -144,7 +144,9 @@ public class TourEditorTests
             float length = s.Get(() => Object.FindObjectOfType<TourCreationMenuEntry>().tourStop.narration.length);
             Assert.InRange(length, 2f, 2.1f);
 
-            s.Run("click " + Row + "/Buttons/Audio", "click " + Audio + "/Record", "wait 1", "click " + Audio + "/Record", "click " + Audio + "/Quit", "wait 0.1");
+            // Recording over the saved take does not seek with the recording's progress.
+            Assert.DoesNotContain("clip=Microphone", s.Run("click " + Row + "/Buttons/Audio", "click " + Audio + "/Record", "wait 1", "show " + Audio));
+            s.Run("click " + Audio + "/Record", "click " + Audio + "/Quit", "wait 0.1");
             Assert.Equal(length, s.Get(() => Object.FindObjectOfType<TourCreationMenuEntry>().tourStop.narration.length));
             s.Run("click " + Editor + "/Save", "wait 0.1");
             s.Run("click " + Row + "/Buttons/Audio", "click " + Audio + "/Delete And Quit", "wait 0.1");
