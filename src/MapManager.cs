@@ -91,9 +91,9 @@ public class MapManager : MonoBehaviour, IVRSwitchable
     void Awake()
     {
         Debug.Log("[MapManager] Awake start");
-        // Only this component is destroyed, not its GameObject; the static fields are still
-        // assigned below by the duplicate.
-        if (Instance != null && Instance != this) Destroy(this);
+        // Only this component is destroyed, not its GameObject, and the duplicate leaves the static
+        // fields alone.
+        if (Instance != null && Instance != this) { Destroy(this); return; }
         else Instance = this;
 
         // GetComponent is called straight on the lookup result, so a missing MapCamera tag throws
@@ -220,6 +220,7 @@ public class MapManager : MonoBehaviour, IVRSwitchable
 
     static void ResetMaterials()
     {
+        foreach (Material m in materialAssignments.Values) Destroy(m);
         materialAssignments = new Dictionary<Tour, Material>();
         materialsInitialized  = false;
     }

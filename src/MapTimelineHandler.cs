@@ -87,6 +87,8 @@ public class MapTimelineHandler : MonoBehaviour, IVRSwitchable
     {
         TimelineManager.onEraChanged += SetMapTimelineView;
         VRToggler.onVRToggled += SetVRMode;
+        // Disabling stopped the level check; it starts again here once a rig exists.
+        SetVRMode(VRToggler.InVR);
     }
 
     void OnDisable()

@@ -69,6 +69,9 @@ public class VRControllerTooltipManager : MonoBehaviour
         // close the new tooltip early, even one shown with hideAfterDelay false.
         StopAllCoroutines();
         text.text = tooltip;
+        // The page count is read from the new text, so the text mesh is regenerated at once, even
+        // while the canvas is still hidden.
+        text.ForceMeshUpdate(true);
         // Every new tooltip opens on page 1, whatever page the previous text was left on.
         SetPage(1);
         canvas.SetActive(true);

@@ -198,8 +198,9 @@ public class VRToggler : MonoBehaviour
     {
         Debug.Log("[VRToggler] ExitToIntro: started");
 
-        // If we're currently in VR, ensure StopVR() completes first before loading the intro scene.
-        if (InVR)
+        // If we're currently in VR, or a switch is under way, ensure StopVR() completes first before
+        // loading the intro scene; StopVR waits for the switch to finish.
+        if (InVR || isSwitchingXR)
         {
             Debug.Log("[VRToggler] Currently in VR, stopping VR before loading intro scene...");
 

@@ -50,7 +50,8 @@ public class Zoomer : MonoBehaviour, IScrollHandler, IPointerEnterHandler, IPoin
 
     private void Zoom(float increment)
     {
-        float current = targetRectTransform.localScale.x;
+        // Notches add up from the pending target, not from the partly animated scale.
+        float current = targetScale;
         // Scrolling up gives a negative increment, so the scale grows; with 0.01 speed, one notch
         // of 120 adds 1.2.
         float next = Mathf.Clamp(current - increment * zoomSpeed, minScale, maxScale);
@@ -76,7 +77,7 @@ public class Zoomer : MonoBehaviour, IScrollHandler, IPointerEnterHandler, IPoin
 
     public void Reset()
     {
-        targetRectTransform.localScale = Vector2.one;
+        targetRectTransform.localScale = Vector3.one;
         targetScale = 1f;
         scaleVelocity = 0f;
         animating = false;

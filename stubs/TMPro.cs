@@ -42,6 +42,13 @@ namespace TMPro
         public TMP_TextInfo textInfo => new TMP_TextInfo { pageCount = Pages.Length };
 
         /// <summary>
+        /// The text info is read from the text each time, so there is nothing to regenerate.
+        /// </summary>
+        public void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false)
+        {
+        }
+
+        /// <summary>
         /// The text split at its page tags.
         /// </summary>
         public string[] Pages => (m_text ?? "").Split(new[] { "<page>" }, StringSplitOptions.None);

@@ -89,6 +89,9 @@ public class DesktopTests
             Assert.Equal(1f, Scale(), 2);
             s.Run("scroll " + image + " -120", "wait 1");
             Assert.Equal(1f, Scale(), 2);
+            // Notches in quick succession add up.
+            s.Run("scroll " + image + " 120", "scroll " + image + " 120", "wait 1");
+            Assert.Equal(3.4f, Scale(), 2);
 
             // The XR panel's image pans with a drag and zooms about the pointer, back to rest at the bottom.
             s.Run("click " + Panel + "/Background/Close", "press ToggleVR", "release ToggleVR", "wait 3.5", "xr select World/Mosaic");

@@ -96,7 +96,8 @@ public class MapTests
             s.Start("VR", "Exploration");
             const string xrMap = "XR Rig/Camera Offset/LeftHand Controller/Map Panel/XR Map";
             const string hand = "XR Rig/Camera Offset/RightHand Controller";
-            s.Run("pose XR Rig/Camera Offset/LeftHand Controller -0.2 1.2 0.3 0 0 200", "wait 1", "xr hover " + xrMap);
+            // The ray comes to rest on the map before the press.
+            s.Run("pose XR Rig/Camera Offset/LeftHand Controller -0.2 1.2 0.3 0 0 200", "wait 1", "xr hover " + xrMap, "wait 2");
             Assert.Contains("hovered", s.Run("show " + xrMap));
             string before = Camera(s);
             s.Run("press UIPress");

@@ -70,6 +70,11 @@ public class VrTests
             s.Run("click Canvas/StartTheExperience/Platform/Desktop", "click Canvas/StartTheExperience/Modes/Exploration", "wait 3");
             s.Run("click Desktop Canvas/Toolbar/Intro", "wait 0.5");
             Assert.Equal(0, s.Get(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex));
+            // Leaving while VR is still coming on.
+            s.Run("click Canvas/StartTheExperience/Platform/Desktop", "click Canvas/StartTheExperience/Modes/Exploration", "wait 3");
+            s.Run("press ToggleVR", "release ToggleVR", "click Desktop Canvas/Toolbar/Intro", "wait 2");
+            Assert.Equal(0, s.Get(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex));
+            Assert.False(s.Get(() => VRToggler.InVR));
             s.Run("click Canvas/StartTheExperience/Platform/Desktop", "click Canvas/StartTheExperience/Modes/Exploration", "wait 3");
             Assert.Contains("Quitting the", s.Run("click Desktop Canvas/Toolbar/Exit", "show Desktop Canvas/Notification"));
             Assert.True(s.Get(() => PlayerLoop.QuitRequested));

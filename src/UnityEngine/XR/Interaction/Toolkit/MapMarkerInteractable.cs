@@ -90,6 +90,7 @@ namespace UnityEngine.XR.Interaction.Toolkit
 		// VR SELECT (TELEPORT)
 		protected override void OnSelectEntered(SelectEnterEventArgs args)
 		{
+			base.OnSelectEntered(args);
 			TourManager.GoToTourStop(tourStop);
 			worldSpaceTourStopMarker.SetActive(false);
 		}

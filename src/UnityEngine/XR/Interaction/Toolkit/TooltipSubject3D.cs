@@ -28,9 +28,6 @@ namespace UnityEngine.XR.Interaction.Toolkit
             base.Awake();
             // Note: this code assumes this game object only affects the 3D tooltip layer of the scene.
             gameObject.layer = LayerMask.NameToLayer("3D Tooltip");
-            // Overrides the inspector value on every Awake, so the controller tooltip path is
-            // always used and the VRTooltipManager branches are never reached.
-            isVRControllerTooltip = true;
 
             // Set rigidbody to not fall if anything tries to move it.
             Rigidbody rb = GetComponent<Rigidbody>();

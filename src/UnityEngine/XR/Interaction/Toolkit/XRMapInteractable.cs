@@ -97,6 +97,8 @@ namespace UnityEngine.XR.Interaction.Toolkit
 
             // Removal occurs in case object is disabled.
             CentralHandler.onChangeMode -= SetMode;
+            // The release would no longer be heard, so a drag under way ends here.
+            EndDrag(default);
         }
 
 
@@ -143,7 +145,7 @@ namespace UnityEngine.XR.Interaction.Toolkit
                         // position stays at the last point that hit the map.
                         textureCoord = currentHit.textureCoord;
                     }
-                    if (CentralHandler.Mode == GameMode.Exhibition)
+                    if (CentralHandler.Mode == GameMode.Exhibition && mapRayInteractor != null)
                     {
                         // Shows where on map the user is pointing
                         mapRayInteractor.gameObject.transform.position = MapManager.mapCamera.ViewportToWorldPoint(new Vector3(textureCoord.x, textureCoord.y, 0));
@@ -170,8 +172,11 @@ namespace UnityEngine.XR.Interaction.Toolkit
                 Transform interactorTransform = interactor.transform;
                 Plane plane = new Plane(transform.forward, transform.position);
                 // If the ray is parallel to the map or points away, Raycast returns false and the
-                // distance is 0 or negative, so the point below lands at or behind the interactor.
-                plane.Raycast(new Ray(interactorTransform.position, interactorTransform.forward), out float nearestPlaneDistance);
+                // frame moves nothing.
+                if (!plane.Raycast(new Ray(interactorTransform.position, interactorTransform.forward), out float nearestPlaneDistance))
+                {
+                    return;
+                }
                 
                 planeCurrentPosition = new Ray(interactorTransform.position, interactorTransform.forward).GetPoint(nearestPlaneDistance);
                 // Kept in the map's local space, so the delta stays the same however the map
@@ -183,12 +188,14 @@ namespace UnityEngine.XR.Interaction.Toolkit
                     worldCurrentPosition = MapManager.mapCamera.ViewportToWorldPoint(new Vector3(textureCoord.x, textureCoord.y, 0));
                     float uiDeltaDistance = Vector3.Distance(planeStartPosition, planeCurrentPosition);
                     float worldDeltaDistance = Vector3.Distance(worldStartPosition, worldCurrentPosition);
-                    // World distance per unit of plane distance, measured once per drag. For
-                    // example, a plane move of 0.2 with a world move of 50 gives a factor of 250.
-                    // If the pointer has not moved yet, uiDeltaDistance is 0 and the division
-                    // gives infinity or NaN.
-                    uiToWorldScaleFactor = worldDeltaDistance / uiDeltaDistance;
-                    isFirstDelta = false;
+                    // World distance per unit of plane distance, measured once per drag, on the
+                    // first frame the pointer has moved across the map. For example, a plane move
+                    // of 0.2 with a world move of 50 gives a factor of 250.
+                    if (uiDeltaDistance > 0 && worldDeltaDistance > 0)
+                    {
+                        uiToWorldScaleFactor = worldDeltaDistance / uiDeltaDistance;
+                        isFirstDelta = false;
+                    }
                 }
 
                 // Uses the change since the last frame, not since the start, so each frame moves
