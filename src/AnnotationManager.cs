@@ -50,6 +50,9 @@ public class AnnotationManager : MonoBehaviour, IVRSwitchable
 
     public void SetVRMode(bool on)
     {
+        // An open annotation moves from the old mode's panel to the new one's.
+        if (annotationPanelObject != null)
+            annotationPanelObject.SetActive(false);
         if (on)
         {
             annotationPanelObject = XRAnnotationPanelObject;
@@ -59,9 +62,9 @@ public class AnnotationManager : MonoBehaviour, IVRSwitchable
             annotationPanelObject = DesktopAnnotationPanelObject;
         }
 
-        // Switching mode while a panel is open leaves the old panel showing; only later events go
-        // to the new one.
         annotationPanel = annotationPanelObject.GetComponent<AnnotationPanel>();
+        if (currentAnnotation != null)
+            HandleAnnotation(true, currentAnnotation);
     }
 
     private void HandleAnnotation(bool on, Annotation a)

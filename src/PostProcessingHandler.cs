@@ -125,7 +125,8 @@ public class PostProcessingHandler : MonoBehaviour
 
         float timePassed = 0f;
 
-        while(timePassed <= timeNeeded)
+        // A transition with no time needed, already at its goal, skips the loop.
+        while(timePassed < timeNeeded)
         {
             yield return true;
 

@@ -109,12 +109,18 @@ public class Screenshotter : MonoBehaviour
         imageTexture.ReadPixels(new Rect(0, 0, newtexture.width, newtexture.height), 0, 0);
         imageTexture.Apply();
 
-        // Store image for file writing
-        sD.Add(new ScreenshotData(imageTexture.EncodeToJPG(), savePath + DateTime.Now.ToString("yyyy-MM-dd__HH-mm-ss-fff") + ".jpg"));
+        // Store image for file writing; the writer thread takes from the same list.
+        lock (sD)
+        {
+            sD.Add(new ScreenshotData(imageTexture.EncodeToJPG(), savePath + DateTime.Now.ToString("yyyy-MM-dd__HH-mm-ss-fff") + ".jpg"));
+        }
 
         // Reset render size for headset and render heaset again
         screenshotCam.targetTexture = oldTexture;
         RenderTexture.active = oldTexture;
+        // The image is encoded, so both textures are let go.
+        Destroy(newtexture);
+        Destroy(imageTexture);
 
         // Start screenshot saving thread (if it's not already running)
         if (!coroutine_running)
@@ -150,12 +156,19 @@ public class Screenshotter : MonoBehaviour
     void WriteImages()
     {
         // The list is removed from only after the write succeeds, so a file that fails to write is
-        // never taken off the list.
+        // never taken off the list. The main thread adds to it meanwhile, so each access is locked.
         while (sD.Count> 0)
         {
-            ScreenshotData current = sD[0];
+            ScreenshotData current;
+            lock (sD)
+            {
+                current = sD[0];
+            }
             File.WriteAllBytes(current.fileName, current.image);
-            sD.RemoveAt(0);
+            lock (sD)
+            {
+                sD.RemoveAt(0);
+            }
         }
     }
 }

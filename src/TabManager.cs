@@ -17,7 +17,7 @@ public class TabManager : MonoBehaviour
     {
         // Awake forces every child tab active so each one can run its own Awake before any
         // ShowContent call.
-        tabs = GetComponentsInChildren<Tab>();
+        tabs = GetComponentsInChildren<Tab>(true);
         foreach (Tab tab in tabs)
         {
             tab.gameObject.SetActive(true);

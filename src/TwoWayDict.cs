@@ -24,7 +24,8 @@ public class TwoWayDict<T1, T2>
 
     public void Add(T1 value1, T2 value2)
     {
-        // A duplicate value2 throws after the forward entry has already been added.
+        // A duplicate value2 throws before either table changes.
+        if (_backward.ContainsKey(value2)) throw new System.ArgumentException("An item with the same key has already been added.", nameof(value2));
         _forward.Add(value1, value2);
         _backward.Add(value2, value1);
     }

@@ -73,16 +73,21 @@ public class UncertaintyObject : MonoBehaviour
         // The second component falls in 4 to 5, the others in 0 to 1.
         uncMat.SetVector("RandomSeed", new Vector3(Random.Range(0.0f, 1.0f), Random.Range(4.0f, 5.0f), Random.Range(0.0f, 1.0f)));
 
-        Random.state = unityRandomState;
+        // A group seed is undone; draws without one stay taken, so the next object draws on.
+        if (positionGroup != "")
+            Random.state = unityRandomState;
+        else
+            unityRandomState = Random.state;
         if (materialGroup != "")
 			Random.InitState(materialGroup.GetHashCode());
 		// Gray level 0.2 to 1, so the background is never fully black.
 		float vColor = Random.Range(0.2f, 1.0f);
 		uncMat.SetVector("_MatBgColor", new Vector4(vColor, vColor, vColor, 1.0f));
 
-        Random.state = unityRandomState;
+        if (materialGroup != "")
+            Random.state = unityRandomState;
         // Only fills a PlaneVals that is still zero, so values set in the material are kept. Uses
-        // the restored state, not a group seed.
+        // the global sequence, not a group seed.
         if (uncMat.HasProperty("PlaneVals") && (Vector3)uncMat.GetVector("PlaneVals") == Vector3.zero)
             uncMat.SetVector("PlaneVals", new Vector3(Random.Range(-0.5f, 0.5f), Random.Range(-0.5f, 0.5f), Random.Range(-0.5f, 0.5f)));
     }

@@ -93,6 +93,9 @@ public class VrTests
         using (var s = new Session())
         {
             s.Start("VR", "Exploration");
+            // A stop before the vignette has begun leaves the next one gradual.
+            Assert.Matches("vignette=0\\.[1-9]", s.Run("press Move 0,1", "release Move", "wait 0.1", "press Move 0,1", "wait 0.5", "show Global Volume"));
+            s.Run("release Move", "wait 1.1");
             float X() => s.Get(() => GameObject.FindGameObjectWithTag("XRRig").transform.position.x);
             s.Run("pose XR Rig/Camera Offset/Main Camera 0 1.8 0 0 90 0", "pose " + Wrist + " -0.2 1.2 0.3 0 0 200", "wait 1",
                 "xr hover " + Wrist + "/Map Panel/XR Map", "press UIPress", "release UIPress", "xr exit", "pose " + Wrist + " -0.2 1.2 0.3 0 0 0");
