@@ -229,8 +229,8 @@ public class IntroSceneManager : MonoBehaviour
 
     private IEnumerator LoadMainSceneAsync() {
 
-        // Build index 1 must be the main scene; it loads in the background during selection.
-        AsyncOperation asyncOp = SceneManager.LoadSceneAsync(1);
+        // The main scene loads in the background during selection.
+        AsyncOperation asyncOp = SceneManager.LoadSceneAsync(GLOBAL_CONSTANTS.MAIN_SCENE_ID);
         // The loaded scene is held back until the choices are handed over.
         asyncOp.allowSceneActivation = false;
 

@@ -26,9 +26,8 @@ public class TourStopSequencer : MonoBehaviour
         CentralHandler.onChangeMode += SetMode;
         TourManager.onTourStopChanged += Check;
         SceneManager.sceneLoaded += OnSceneLoaded;
-        // Build index 1 is taken as the main scene; starting already in it would not raise
-        // sceneLoaded for this object.
-        if (SceneManager.GetActiveScene().buildIndex == 1)
+        // Starting already in the main scene would not raise sceneLoaded for this object.
+        if (SceneManager.GetActiveScene().buildIndex == GLOBAL_CONSTANTS.MAIN_SCENE_ID)
             Initialize();
     }
 
@@ -65,7 +64,7 @@ public class TourStopSequencer : MonoBehaviour
     //------------------
     private void OnSceneLoaded(Scene scene, LoadSceneMode mode)
     {
-        if (scene.buildIndex == 1)
+        if (scene.buildIndex == GLOBAL_CONSTANTS.MAIN_SCENE_ID)
         {
             Debug.Log("[Sequencer] Main scene loaded → initializing");
             Initialize();

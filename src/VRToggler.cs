@@ -228,8 +228,7 @@ public class VRToggler : MonoBehaviour
         yield return null;
 
         Debug.Log("[WaitForVRShutdownAndLoad] VR shutdown complete, loading intro scene...");
-        // Build index 0 is loaded as the intro scene.
-        SceneManager.LoadScene(0);
+        SceneManager.LoadScene(GLOBAL_CONSTANTS.INTRO_SCENE_ID);
     }
 
     /// <summary>
