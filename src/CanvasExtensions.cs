@@ -12,7 +12,7 @@ internal static class CanvasExtensions
             // parent's size.
             padding = 1 - padding;
             float w = 0, h = 0;
-            var ratio = (float)image.texture.width /(float) image.texture.height;
+            var ratio = (float)image.texture.width / image.texture.height;
             var bounds = new Rect(0, 0, parent.rect.width, parent.rect.height);
             if (Mathf.RoundToInt(imageTransform.eulerAngles.z) % 180 == 90)
                 //Invert the bounds if the image is rotated

@@ -174,7 +174,7 @@ public class MapManager : MonoBehaviour, IVRSwitchable
                 materialAssignments.Add(t, new Material(Shader.Find("Unlit/Color")));
                 // Hues are spread evenly around the colour wheel; with 4 tours the hues are 0,
                 // 0.25, 0.5 and 0.75.
-                materialAssignments[t].color = Color.HSVToRGB((float)i / (float)tours.Count, 0.5f, 0.8f);
+                materialAssignments[t].color = Color.HSVToRGB((float)i / tours.Count, 0.5f, 0.8f);
             }
             Add(t);
             TMP_Dropdown.OptionData option = new TMP_Dropdown.OptionData();

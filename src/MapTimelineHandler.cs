@@ -103,7 +103,7 @@ public class MapTimelineHandler : MonoBehaviour, IVRSwitchable
         // The event decides the background directly, so it can differ from what the Sync method
         // would pick.
         show1823Background = args.show1823Background;
-        GroundLevel = groundLevelTransforms[(int)currentTimelineIndex];
+        GroundLevel = groundLevelTransforms[currentTimelineIndex];
 
         RefreshMapVisuals();
     }
@@ -206,7 +206,7 @@ public class MapTimelineHandler : MonoBehaviour, IVRSwitchable
 
     Texture2D GetOverlayTextureForCurrentState()
     {
-        int e = (int)currentTimelineIndex;
+        int e = currentTimelineIndex;
 
         // Eras 0 and 6 only show an overlay below ground; other eras show an above or below
         // overlay.

@@ -81,7 +81,7 @@ public class TourStop : MonoBehaviour
         StringBuilder result = new();
         // Needs tour to be set; a stop with no tour throws here.
         result.Append($"{tour.title.ToUpper()}\n{title}\n");
-        result.Append($"{"Era"}: {era} \n");
+        result.Append($"Era: {era} \n");
         return result.ToString();
     }
 }

@@ -123,7 +123,7 @@ namespace UnityEngine.XR.Interaction.Toolkit
             // below meaningless.
             if (xrMapLayer < 0) xrMapLayer = 10; // fallback to default index of 10
             // A mask with only the map layer's bit set, e.g. layer 10 gives 1 << 10 = 1024.
-            xrMapOnlyMask = (LayerMask)(1 << xrMapLayer);
+            xrMapOnlyMask = 1 << xrMapLayer;
         }
 
         private void Update()
