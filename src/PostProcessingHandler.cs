@@ -71,8 +71,7 @@ public class PostProcessingHandler : MonoBehaviour
             // with a 1 s fade and 60 fps each frame subtracts about 0.0167. fadeVal can step
             // slightly below 0.
             fadeVal -= (1f / TimelineManager.fadeInSeconds) * Time.deltaTime;
-            Color currColor = Color.HSVToRGB(0f, 0f, fadeVal);
-            ca.colorFilter.Override(currColor);
+            ca.colorFilter.Override(Color.HSVToRGB(0f, 0f, fadeVal));
             yield return null;
         }
 
@@ -93,8 +92,7 @@ public class PostProcessingHandler : MonoBehaviour
         while (fadeVal < 1)
         {
             fadeVal += (1f / TimelineManager.fadeInSeconds) * Time.deltaTime;
-            Color currColor = Color.HSVToRGB(0f, 0f, fadeVal);
-            ca.colorFilter.Override(currColor);
+            ca.colorFilter.Override(Color.HSVToRGB(0f, 0f, fadeVal));
             yield return null;
         }
 

@@ -105,8 +105,7 @@ public class ToolbarHandler : MonoBehaviour
     void ToggleColor(bool on)
     {
         pph.SetColor(on);
-        Sprite graphicToUse = on ? colorToggleOnSprite : colorToggleOffSprite;
-        colorToggle.image.sprite = graphicToUse;
+        colorToggle.image.sprite = on ? colorToggleOnSprite : colorToggleOffSprite;
     }
 
     public void GoToIntroScene()

@@ -100,8 +100,7 @@ public class VROptionsMenuHandler : MonoBehaviour
     void ToggleColor(bool on)
     {
         pph.SetColor(on);
-        Sprite graphicToUse = on ? colorToggleOnSprite : colorToggleOffSprite;
-        colorToggle.image.sprite = graphicToUse;
+        colorToggle.image.sprite = on ? colorToggleOnSprite : colorToggleOffSprite;
         // The label is written from the same value that is passed to the post-processing, keeping
         // text and effect matched.
         colorText.text = "Color: " + (on ? "On" : "Off");

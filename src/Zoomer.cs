@@ -71,8 +71,7 @@ public class Zoomer : MonoBehaviour, IScrollHandler, IPointerEnterHandler, IPoin
     public void OnScroll(PointerEventData pointerEventData)
     {
         if (!canZoom) return;
-        float z = -pointerEventData.scrollDelta.y;
-        Zoom(z);
+        Zoom(-pointerEventData.scrollDelta.y);
     }
 
     public void Reset()

@@ -162,8 +162,7 @@ namespace UnityEngine.XR.Interaction.Toolkit
                 {
                     // Only the vertical scroll axis is used. With the default factor, a y of 120
                     // gives a zoom step of 4.8 per frame.
-                    float sign = scrollAction.action.ReadValue<Vector2>().y * zoomScaleFactor;
-                    MapManager.Zoom(sign);
+                    MapManager.Zoom(scrollAction.action.ReadValue<Vector2>().y * zoomScaleFactor);
                 }
             }
 
