@@ -18,14 +18,14 @@ public class CustomPropertyData : MonoBehaviour
         set
         {
             _customPropertyString = value;
-            id = SetIdFromPropertyString(_customPropertyString);
+            id = ParseIdFromPropertyString(_customPropertyString);
         }
     }
 
     //---------------
     // PRIVATE METHODS
     //---------------
-    private int SetIdFromPropertyString(string text)
+    private int ParseIdFromPropertyString(string text)
     {
         // Needs exactly one tag: "x a_id=42" gives 42, while none or two give -1 and an error.
         Regex r = new Regex("a_id=(?<id>[0-9]+)");

@@ -29,7 +29,7 @@ public class Screenshotter : MonoBehaviour
     public int width = 2967; // ex quality with 2967x1669, 1623x913, normal quality with 1483x834
 
     // List of all saved screenshots.
-    List<ScreenshotData> sD;
+    List<ScreenshotData> screenshots;
 
     // True if thread for saving images is currently running.
     bool coroutine_running;
@@ -43,14 +43,14 @@ public class Screenshotter : MonoBehaviour
     // File path to save screenshots to.
     string savePath;
 
-    bool grip_held;
+    bool previewShown;
 
     void Start()
     {
         // The folder lies under the user's Pictures folder and is created on Start when it is
         // missing.
         savePath = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures) + "/Basilica Screenshots/";
-        sD = new List<ScreenshotData>();
+        screenshots = new List<ScreenshotData>();
 
         if (!Directory.Exists(savePath))
         {
@@ -78,19 +78,19 @@ public class Screenshotter : MonoBehaviour
         AnnotationPanel.SetActive(false);
         ScreenshotPanel.SetActive(true);
         // TakeScreenshot does nothing unless a preview is in progress.
-        grip_held = true;   
+        previewShown = true;   
     }
      
     public void EndScreenshotPreview()
     {
         AnnotationPanel.SetActive(annotationManager.currentAnnotation != null);
         ScreenshotPanel.SetActive(false);
-        grip_held = false;
+        previewShown = false;
     }
 
     public void TakeScreenshot()
     {
-        if (!grip_held)
+        if (!previewShown)
         {
             return;
         }
@@ -110,9 +110,9 @@ public class Screenshotter : MonoBehaviour
         imageTexture.Apply();
 
         // Store image for file writing; the writer thread takes from the same list.
-        lock (sD)
+        lock (screenshots)
         {
-            sD.Add(new ScreenshotData(imageTexture.EncodeToJPG(), savePath + DateTime.Now.ToString("yyyy-MM-dd__HH-mm-ss-fff") + ".jpg"));
+            screenshots.Add(new ScreenshotData(imageTexture.EncodeToJPG(), savePath + DateTime.Now.ToString("yyyy-MM-dd__HH-mm-ss-fff") + ".jpg"));
         }
 
         // Reset render size for headset and render heaset again
@@ -125,16 +125,16 @@ public class Screenshotter : MonoBehaviour
         // Start screenshot saving thread (if it's not already running)
         if (!coroutine_running)
         {
-            StartCoroutine(_takeScreenshots());
+            StartCoroutine(SaveScreenshots());
         }
     }
 
     // Thread to save all saved screenshots immediately so game doesn't freeze even if there are many screenshots
-    IEnumerator _takeScreenshots()
+    IEnumerator SaveScreenshots()
     {
         coroutine_running = true;
         // A screenshot taken after the thread emptied the list is written by the next thread.
-        while (sD.Count > 0)
+        while (screenshots.Count > 0)
         {
             Thread t = new Thread(new ThreadStart(WriteImages));
             t.Start();
@@ -157,17 +157,17 @@ public class Screenshotter : MonoBehaviour
     {
         // The list is removed from only after the write succeeds, so a file that fails to write is
         // never taken off the list. The main thread adds to it meanwhile, so each access is locked.
-        while (sD.Count> 0)
+        while (screenshots.Count> 0)
         {
             ScreenshotData current;
-            lock (sD)
+            lock (screenshots)
             {
-                current = sD[0];
+                current = screenshots[0];
             }
             File.WriteAllBytes(current.fileName, current.image);
-            lock (sD)
+            lock (screenshots)
             {
-                sD.RemoveAt(0);
+                screenshots.RemoveAt(0);
             }
         }
     }

@@ -45,13 +45,13 @@ public class Teleporter : MonoBehaviour
             TeleportRequest teleportRequest = new();
             // Lowers the destination by a fixed 1.36144 so the rig lands below the target point by
             // that amount.
-            Vector3 offset = new(target.position.x, target.position.y - 1.36144f, target.position.z);
+            Vector3 destination = new(target.position.x, target.position.y - 1.36144f, target.position.z);
             Quaternion orientation;
             // Only the horizontal heading is kept, so a pitched or rolled target still gives an
             // upright rig.
             Vector3 headingVector = Vector3.ProjectOnPlane(target.rotation * Vector3.forward, Vector3.up);
             orientation = Quaternion.LookRotation(headingVector.normalized, Vector3.up);
-            teleportRequest.destinationPosition = offset;
+            teleportRequest.destinationPosition = destination;
             teleportRequest.destinationRotation = orientation;
 
             teleportRequest.matchOrientation = m_MatchOrientation;
