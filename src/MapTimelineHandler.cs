@@ -58,13 +58,13 @@ public class MapTimelineHandler : MonoBehaviour, IVRSwitchable
         RefreshMapVisuals();
     }
 
-    /// <summary>Only era 0 uses the 404 background; every other era uses the 1823 background.</summary>
+    /// <summary>Only CE404 uses the 404 background; every other era uses the 1823 background.</summary>
     void SyncShow1823BackgroundFromCurrentEra()
     {
         int era = TimelineManager.CurrentEra;
-        if (era == 0) { show1823Background = false; return; }
-        // Eras 0 and 6 are handled separately here, but only era 0 ends up different.
-        if (era == 6) { show1823Background = true; return; }
+        if (era == (int)Era.CE404) { show1823Background = false; return; }
+        // CE404 and CE1823 are handled separately here, but only CE404 ends up different.
+        if (era == (int)Era.CE1823) { show1823Background = true; return; }
         show1823Background = true;
     }
 
@@ -208,9 +208,9 @@ public class MapTimelineHandler : MonoBehaviour, IVRSwitchable
     {
         int e = currentTimelineIndex;
 
-        // Eras 0 and 6 only show an overlay below ground; other eras show an above or below
+        // CE404 and CE1823 only show an overlay below ground; other eras show an above or below
         // overlay.
-        if (e == 0)
+        if (e == (int)Era.CE404)
         {
             if (!isAboveGround)
             {
@@ -219,7 +219,7 @@ public class MapTimelineHandler : MonoBehaviour, IVRSwitchable
             return null;
         }
 
-        if (e == 6)
+        if (e == (int)Era.CE1823)
         {
             if (!isAboveGround)
             {

@@ -49,8 +49,8 @@ public class SEBasilicaEventListener : TourStopSequenceElement
                 yield return new WaitUntil(() => buttonTrigger);
                 break;
             case SEEventListenerAssignment.Timeline:
-                // Waits until the timeline is on the era whose value is 0.
-                yield return new WaitUntil(() => TimelineManager.CurrentEra == 0);
+                // Waits until the timeline is on the first era.
+                yield return new WaitUntil(() => TimelineManager.CurrentEra == (int)Era.CE404);
                 break;
             case SEEventListenerAssignment.MapExpand:
                 yield return new WaitUntil(() => mapTrigger);

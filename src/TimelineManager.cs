@@ -18,9 +18,9 @@ public class TimelineManager : MonoBehaviour
 
     public delegate void TimelineDelegate(EraChangeEventArgs args);
     /// <summary>
-    /// Static, so the chosen era survives a scene reload; it starts at 6.
+    /// Static, so the chosen era survives a scene reload; it starts at CE1823.
     /// </summary>
-    public static int CurrentEra { get; private set; } = 6;        //default to 6
+    public static int CurrentEra { get; private set; } = (int)Era.CE1823;
     /// <summary>
     /// Static copy read by PostProcessingHandler; Awake sets it from the serialised
     /// fadeTimeInSeconds.

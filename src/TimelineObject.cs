@@ -9,7 +9,7 @@ public class TimelineObject : MonoBehaviour
 {
     public int minTime;
     
-    public int maxTime = 6;
+    public int maxTime = (int)Era.CE1823;
 
     public bool in1823Background = false;
     public bool in404Background = false;

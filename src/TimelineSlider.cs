@@ -51,11 +51,11 @@ public class TimelineSlider : MonoBehaviour
 
     private void SendValueToTimelineManager(int i)
     {
-        // Values above 6 are clamped; setting value notifies again, and that second call then
-        // changes the era to 6.
-        if (slider.value > 6)
+        // Values above the last era are clamped; setting value notifies again, and that second
+        // call then changes the era to CE1823.
+        if (slider.value > (int)Era.CE1823)
         {
-            slider.value = 6;
+            slider.value = (int)Era.CE1823;
             return;
         }
 
