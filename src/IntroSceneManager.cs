@@ -117,28 +117,28 @@ public class IntroSceneManager : MonoBehaviour
 
     // sets the modenum to guided tours (0)
     public void SetModeToGuidedTours() {
-        modeNum = 0;
+        modeNum = (int)GameMode.Tour;
         SetIsTourMode(true);
         SetModeSelected(true);
         Logs();
     }
     //sets the modenum to exhbition(1)
     public void SetModeToExhibition() {
-        modeNum = 1;
+        modeNum = (int)GameMode.Exhibition;
         SetIsTourMode(false);
         SetModeSelected(true);
         Logs();
     }
     // sets the modnum to exploratiom (2)
     public void SetModeToExploration() {
-        modeNum = 2;
+        modeNum = (int)GameMode.Exploration;
         SetIsTourMode(false);
         SetModeSelected(true);
         Logs();
     }
     // sets the modenum to tour creation (3)
     public void SetModeToTourCreation() {
-        modeNum = 3;
+        modeNum = (int)GameMode.TourCreation;
         SetIsTourMode(true);
         SetModeSelected(true);
         Logs();
@@ -146,7 +146,7 @@ public class IntroSceneManager : MonoBehaviour
 
     public void ResetModeSelected() {
         // Goes back to exhibition, the default that needs no tour.
-        modeNum = 1;
+        modeNum = (int)GameMode.Exhibition;
         SetIsTourMode(false);
         SetModeSelected(false);
         Logs();

@@ -41,7 +41,7 @@ public class SelectATourMenu : MonoBehaviour
 
     void OnEnable()
     {
-        if (IntroSceneManager.Instance.modeNum == 0)
+        if (IntroSceneManager.Instance.modeNum == (int)GameMode.Tour)
         {
             screenTitle.text = tourModeText;
         }
@@ -55,13 +55,13 @@ public class SelectATourMenu : MonoBehaviour
 
         importButton.onClick.AddListener(ImportTour);
 
-        // Only modes 0 and 3 touch the create button; in any other mode it keeps whatever state it
-        // had.
-        if (IntroSceneManager.Instance.modeNum == 0)
+        // Only the Tour and TourCreation modes touch the create button; in any other mode it keeps
+        // whatever state it had.
+        if (IntroSceneManager.Instance.modeNum == (int)GameMode.Tour)
         {
             createButton.gameObject.SetActive(false);
         }
-        else if (IntroSceneManager.Instance.modeNum == 3)
+        else if (IntroSceneManager.Instance.modeNum == (int)GameMode.TourCreation)
         {
             createButton.onClick.AddListener(CreateTour);
             createButton.gameObject.SetActive(true);

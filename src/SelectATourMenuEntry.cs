@@ -54,7 +54,7 @@ public class SelectATourMenuEntry : MonoBehaviour
             hardcodeButton.gameObject.SetActive(false);
         }
 
-        if (IntroSceneManager.Instance.modeNum == 0)
+        if (IntroSceneManager.Instance.modeNum == (int)GameMode.Tour)
         {
             startButton.image.sprite = playButtonGraphic;
         }
