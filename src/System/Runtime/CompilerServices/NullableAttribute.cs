@@ -9,18 +9,18 @@ namespace System.Runtime.CompilerServices
         /// The single-byte form stores one flag as an array of length one, so NullableFlags always
         /// holds an array.
         /// </summary>
-        public NullableAttribute(byte a)
+        public NullableAttribute(byte flag)
         {
             this.NullableFlags = new byte[]
             {
-        a
+        flag
             };
         }
 
-        public NullableAttribute(byte[] a)
+        public NullableAttribute(byte[] flags)
         {
             // The array is stored as passed, not copied.
-            this.NullableFlags = a;
+            this.NullableFlags = flags;
         }
     }
 }
